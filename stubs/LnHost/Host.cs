@@ -1,0 +1,328 @@
+// Stand-in for the lift-alarm server (and, later, the central units behind it). It speaks the
+// client's own line protocol (pclibCS.Protocol.DpProtocol), keeps the tables in memory, loaded
+// from data/seed.json, stages every edit until db.save and drops them on db.undo, and pushes row
+// events to every client that opened the database. Its one rule of its own: a USER's username must
+// be unique; a duplicate is kept but reported as an error on that column.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Text.Json;
+using System.Text.Json.Nodes;
+using System.Threading;
+using pclibCS.Database.Model;
+using pclibCS.Protocol;
+
+namespace LnHost
+{
+    public class Host : IDisposable
+    {
+        private readonly object _lock = new object();
+        private readonly TcpListener _listener;
+        private readonly List<Session> _sessions = new List<Session>();
+        private readonly Dictionary<(string, uint, string), string> _errors = new Dictionary<(string, uint, string), string>();
+        private SortedDictionary<string, SortedDictionary<uint, GenTableBase>> _tables;
+        private string _committed;
+
+        public Host(string dataFolder, int port)
+        {
+            _tables = Load(File.ReadAllText(Path.Combine(dataFolder, "seed.json")));
+            _committed = Save(_tables);
+            FilesFolder = Path.Combine(dataFolder, "files");
+            _listener = new TcpListener(IPAddress.Loopback, port);
+        }
+
+        /// <summary>
+        /// How the host names itself in the hello.
+        /// </summary>
+        public string Description { get; set; } = "SERVER";
+        public int ProtocolVersion { get; set; } = DpProtocol.ProtocolVersion;
+        public string FilesFolder { get; }
+        public int Port { get { return ((IPEndPoint)_listener.LocalEndpoint).Port; } }
+
+        public void Start()
+        {
+            _listener.Start();
+            new Thread(() =>
+            {
+                try
+                {
+                    while (true)
+                    {
+                        var session = new Session(_listener.AcceptTcpClient());
+                        lock (_lock)
+                            _sessions.Add(session);
+                        new Thread(() => Serve(session)) { IsBackground = true }.Start();
+                    }
+                }
+                catch (SocketException)
+                {
+                }
+            }) { IsBackground = true }.Start();
+        }
+
+        /// <summary>
+        /// Stops listening and drops every client, as a host going away does.
+        /// </summary>
+        public void Dispose()
+        {
+            _listener.Stop();
+            lock (_lock)
+                foreach (var session in _sessions)
+                    session.Client.Close();
+        }
+
+        private void Serve(Session session)
+        {
+            try
+            {
+                var reader = new StreamReader(session.Client.GetStream(), Encoding.UTF8);
+                string line;
+                while ((line = reader.ReadLine()) != null)
+                {
+                    var request = JsonNode.Parse(line).AsObject();
+                    JsonObject answer;
+                    lock (_lock)
+                    {
+                        try
+                        {
+                            answer = Handle(session, request);
+                        }
+                        catch (Exception e)
+                        {
+                            answer = new JsonObject { ["error"] = e.Message, ["source"] = "Host" };
+                        }
+                    }
+                    answer["id"] = request["id"]?.DeepClone();
+                    session.Send(answer);
+                }
+            }
+            catch (IOException)
+            {
+            }
+            lock (_lock)
+                _sessions.Remove(session);
+            session.Client.Close();
+        }
+
+        private JsonObject Handle(Session session, JsonObject request)
+        {
+            var op = (string)request["op"];
+            switch (op)
+            {
+                case "hello":
+                    return new JsonObject { ["host"] = Description, ["version"] = ProtocolVersion };
+                case "ping":
+                    return new JsonObject();
+                case "login":
+                    session.LoggedIn = Rows("USER").Any(u =>
+                        Text(u, "username") == (string)request["user"] && Text(u, "password") == (string)request["password"]);
+                    return session.LoggedIn ? new JsonObject() : Error("Wrong user name or password");
+            }
+            if (!session.LoggedIn)
+                return Error("Not logged in");
+
+            var table = (string)request["table"];
+            switch (op)
+            {
+                case "db.open":
+                    session.DbOpen = true;
+                    session.Send(State());
+                    return new JsonObject();
+                case "db.read":
+                    var rows = request["rowId"] == null ? Rows(table) : Rows(table).Where(r => r.id == (uint)request["rowId"]);
+                    return new JsonObject { ["rows"] = new JsonArray(rows.Select(r => ModelMapper.ToNode(r)).ToArray()) };
+                case "db.create":
+                    var row = (GenTableBase)request["row"].Deserialize(ModelMapper.RowType(table), DpProtocol.JsonOptions);
+                    row.id = Rows(table).Select(r => r.id).DefaultIfEmpty().Max() + 1;
+                    Table(table)[row.id] = row;
+                    Push(RowEvent("db.created", table, row), session);
+                    Check(table, row);
+                    Push(State());
+                    return new JsonObject { ["rowId"] = row.id };
+                case "db.update":
+                    row = Table(table)[(uint)request["rowId"]];
+                    var field = row.GetType().GetField((string)request["column"]);
+                    field.SetValue(row, request["value"].Deserialize(field.FieldType, DpProtocol.JsonOptions));
+                    var updated = RowEvent("db.updated", table, row);
+                    updated["column"] = field.Name;
+                    Push(updated, session);
+                    Check(table, row);
+                    Push(State());
+                    return new JsonObject();
+                case "db.delete":
+                    row = Table(table)[(uint)request["rowId"]];
+                    Table(table).Remove(row.id);
+                    foreach (var key in _errors.Keys.Where(k => k.Item1 == table && k.Item2 == row.id).ToList())
+                        _errors.Remove(key);
+                    Push(RowEvent("db.deleted", table, row), session);
+                    Push(State());
+                    return new JsonObject();
+                case "db.save":
+                    _committed = Save(_tables);
+                    Push(State());
+                    return new JsonObject();
+                case "db.undo":
+                    Undo();
+                    Push(State());
+                    return new JsonObject();
+            }
+            return Error("Unknown request " + op);
+        }
+
+        /// <summary>
+        /// Goes back to the tables as last saved and sends every client the row events that take
+        /// it there.
+        /// </summary>
+        private void Undo()
+        {
+            foreach (var key in _errors.Keys.ToList())
+            {
+                var error = RowEvent("db.error", key.Item1, Table(key.Item1).GetValueOrDefault(key.Item2) ?? RowStub(key.Item1, key.Item2));
+                error["column"] = key.Item3;
+                Push(error);
+            }
+            _errors.Clear();
+
+            var old = Load(_committed);
+            foreach (var table in _tables.Keys.Union(old.Keys).ToList())
+            {
+                var now = Table(table);
+                var before = old.GetValueOrDefault(table) ?? new SortedDictionary<uint, GenTableBase>();
+                foreach (var row in now.Values.Where(r => !before.ContainsKey(r.id)))
+                    Push(RowEvent("db.deleted", table, row));
+                foreach (var row in before.Values.Where(r => !now.ContainsKey(r.id)))
+                    Push(RowEvent("db.created", table, row));
+                foreach (var row in before.Values.Where(r => now.ContainsKey(r.id)))
+                {
+                    var current = ModelMapper.ToNode(now[row.id]).AsObject();
+                    foreach (var column in ModelMapper.ToNode(row).AsObject().Where(c => !JsonNode.DeepEquals(c.Value, current[c.Key])))
+                    {
+                        var updated = RowEvent("db.updated", table, row);
+                        updated["column"] = column.Key;
+                        Push(updated);
+                    }
+                }
+            }
+            _tables = old;
+        }
+
+        /// <summary>
+        /// The host's rule: a username used by another USER row is an error on that column.
+        /// </summary>
+        private void Check(string table, GenTableBase row)
+        {
+            if (table != "USER")
+                return;
+            var key = (table, row.id, "username");
+            var name = Text(row, "username");
+            var taken = name != "" && Rows(table).Any(r => r.id != row.id && Text(r, "username") == name);
+            if (taken == _errors.ContainsKey(key))
+                return;
+            if (taken)
+                _errors[key] = "The user name " + name + " is already used";
+            else
+                _errors.Remove(key);
+            var error = RowEvent("db.error", table, row);
+            error["column"] = "username";
+            error["error"] = taken ? _errors[key] : null;
+            Push(error);
+        }
+
+        private JsonObject State()
+        {
+            return new JsonObject { ["event"] = "db.state", ["dirty"] = Save(_tables) != _committed, ["errors"] = _errors.Count > 0 };
+        }
+
+        private void Push(JsonObject message, Session except = null)
+        {
+            foreach (var session in _sessions.Where(s => s.DbOpen && s != except))
+                session.Send(message);
+        }
+
+        private static JsonObject RowEvent(string name, string table, GenTableBase row)
+        {
+            return new JsonObject { ["event"] = name, ["table"] = table, ["row"] = ModelMapper.ToNode(row) };
+        }
+
+        private static GenTableBase RowStub(string table, uint id)
+        {
+            var row = (GenTableBase)Activator.CreateInstance(ModelMapper.RowType(table));
+            row.id = id;
+            return row;
+        }
+
+        private SortedDictionary<uint, GenTableBase> Table(string table)
+        {
+            if (ModelMapper.RowType(table) == null)
+                throw new ArgumentException("Unknown table " + table);
+            if (!_tables.TryGetValue(table, out var rows))
+                _tables[table] = rows = new SortedDictionary<uint, GenTableBase>();
+            return rows;
+        }
+
+        private IEnumerable<GenTableBase> Rows(string table)
+        {
+            return Table(table).Values;
+        }
+
+        private static string Text(GenTableBase row, string column)
+        {
+            return ModelMapper.GetEncodedString((byte[])row.GetType().GetField(column).GetValue(row));
+        }
+
+        private static JsonObject Error(string text)
+        {
+            return new JsonObject { ["error"] = text, ["source"] = "Host" };
+        }
+
+        private static SortedDictionary<string, SortedDictionary<uint, GenTableBase>> Load(string json)
+        {
+            var tables = new SortedDictionary<string, SortedDictionary<uint, GenTableBase>>();
+            foreach (var table in JsonNode.Parse(json).AsObject())
+                tables[table.Key] = new SortedDictionary<uint, GenTableBase>(table.Value.AsArray()
+                    .Select(r => (GenTableBase)r.Deserialize(ModelMapper.RowType(table.Key), DpProtocol.JsonOptions))
+                    .ToDictionary(r => r.id));
+            return tables;
+        }
+
+        private static string Save(SortedDictionary<string, SortedDictionary<uint, GenTableBase>> tables)
+        {
+            return new JsonObject(tables.Where(t => t.Value.Count > 0).Select(t =>
+                KeyValuePair.Create(t.Key, (JsonNode)new JsonArray(t.Value.Values.Select(r => ModelMapper.ToNode(r)).ToArray())))).ToJsonString();
+        }
+
+        private class Session
+        {
+            private readonly StreamWriter _writer;
+
+            public Session(TcpClient client)
+            {
+                Client = client;
+                _writer = new StreamWriter(client.GetStream(), new UTF8Encoding(false)) { AutoFlush = true, NewLine = "\n" };
+            }
+
+            public TcpClient Client { get; }
+            public bool LoggedIn { get; set; }
+            public bool DbOpen { get; set; }
+
+            public void Send(JsonObject message)
+            {
+                try
+                {
+                    lock (_writer)
+                        _writer.WriteLine(message.ToJsonString());
+                }
+                catch (IOException)
+                {
+                }
+                catch (ObjectDisposedException)
+                {
+                }
+            }
+        }
+    }
+}
