@@ -8,7 +8,10 @@ using pclibCS;
 using pclibCS.Database.Model;
 using pclibCS.Protocol;
 using serverModelLib;
+using ServerViewModelLib;
 using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace ControlPanel.Tests
 {
@@ -112,6 +115,7 @@ namespace ControlPanel.Tests
                 return;
             Protocol.DbVersionMatched();
             Model = Ui.Run(() => new ServerModel(Main.Mapper));
+            EntityManagerProxy.Manager = Model;
             Ui.Run(() => Model.Init());
         }
 
