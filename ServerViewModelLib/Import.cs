@@ -1,3 +1,4 @@
+using System;
 using serverModelLib.Model;
 
 namespace ServerViewModelLib
@@ -33,5 +34,13 @@ namespace ServerViewModelLib
         Confirm,
         Information,
         Error
+    }
+
+    /// <summary>
+    /// How view models ask the user: the program hands in the dialog that shows the message.
+    /// </summary>
+    public static class UserNotifier
+    {
+        public static Func<string, string, NotificationType, bool?> Notify { get; set; }
     }
 }
