@@ -22,6 +22,8 @@ namespace ServerViewModelLib
         public bool IsAdmin { get { return Entity.role?.name == "DB_ADMIN"; } }
         public Rights Rights { get { return new Rights(Entity.role); } }
         public IEnumerable<LIFT_GROUP> LiftGroups { get { return Entity.lift_groups; } }
+        public int SipPort { get { return Entity.sip_port; } }
+        public int SipRtpPort { get { return Entity.sip_rtp_port; } }
     }
 
     /// <summary>
@@ -53,6 +55,7 @@ namespace ServerViewModelLib
         public bool ExportLifts { get { return _role?.export_lifts == 1; } }
         public bool ExportUsers { get { return _role?.export_users == 1; } }
         public bool ExportCalls { get { return _role?.export_calls == 1; } }
+        public bool ImportUsers { get { return _role?.import_users == 1; } }
         public bool License { get { return _role?.license == 1; } }
     }
 
