@@ -16,7 +16,8 @@ namespace AppLib
 
     /// <summary>
     /// The session with the host: connecting and logging in, its state and events, keep-alive,
-    /// busy state and the calls on the host's staged database edits.
+    /// busy state (its own jobs and the connection's transaction sequences) and the calls on the
+    /// host's staged database edits.
     /// </summary>
     public class LnMain
     {
@@ -62,6 +63,9 @@ namespace AppLib
             _protocol = protocol;
             _protocol.EventReceived += OnEvent;
             _protocol.Disconnected += OnDisconnected;
+            _protocol.SequenceStarted += AsyncFuncStart;
+            _protocol.SequenceBusyStringChanged += busyString => BusyStringChanged?.Invoke(busyString);
+            _protocol.SequenceDone += AsyncFuncDone;
         }
 
         public ILnTimerFactory TimerFactory { get; set; }

@@ -53,6 +53,14 @@ namespace pclibCS.Protocol
         public event Action<bool> Disconnected;
 
         /// <summary>
+        /// A Sequence on this connection started (with its busy text), changed its busy text, or
+        /// ended.
+        /// </summary>
+        public event Action<string> SequenceStarted;
+        public event Action<string> SequenceBusyStringChanged;
+        public event Action SequenceDone;
+
+        /// <summary>
         /// Connects and exchanges the hello, in which each side names itself and its protocol
         /// version. Throws when the host can't be reached.
         /// </summary>
@@ -147,6 +155,21 @@ namespace pclibCS.Protocol
                 lock (_lock)
                     if (_events != null && !_events.IsAddingCompleted)
                         _events.Add(action);
+        }
+
+        internal void OnSequenceStarted(string busyString)
+        {
+            SequenceStarted?.Invoke(busyString);
+        }
+
+        internal void OnSequenceBusyStringChanged(string busyString)
+        {
+            SequenceBusyStringChanged?.Invoke(busyString);
+        }
+
+        internal void OnSequenceDone()
+        {
+            SequenceDone?.Invoke();
         }
 
         private bool Write(JsonObject request, Action<JsonObject> answered)

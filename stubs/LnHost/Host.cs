@@ -1,8 +1,10 @@
-// Stand-in for the lift-alarm server (and, later, the central units behind it). It speaks the
-// client's own line protocol (pclibCS.Protocol.DpProtocol), keeps the tables in memory, loaded
-// from data/seed.json, stages every edit until db.save and drops them on db.undo, and pushes row
-// events to every client that opened the database. Its one rule of its own: a USER's username must
-// be unique; a duplicate is kept but reported as an error on that column.
+// Stand-in for the lift-alarm server and the central units behind it. It speaks the client's own
+// line protocol (pclibCS.Protocol.DpProtocol), keeps the tables in memory, loaded from
+// data/seed.json, stages every edit until db.save and drops them on db.undo, and pushes row events
+// to every client that opened the database. Its one rule of its own: a USER's username must be
+// unique; a duplicate is kept but reported as an error on that column. It serves the file
+// transactions from data/files (its own files) and data/units/<id> (those of the central unit a
+// request targets).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -32,6 +34,7 @@ namespace LnHost
             _tables = Load(File.ReadAllText(Path.Combine(dataFolder, "seed.json")));
             _committed = Save(_tables);
             FilesFolder = Path.Combine(dataFolder, "files");
+            UnitsFolder = Path.Combine(dataFolder, "units");
             _listener = new TcpListener(IPAddress.Loopback, port);
         }
 
@@ -41,6 +44,11 @@ namespace LnHost
         public string Description { get; set; } = "SERVER";
         public int ProtocolVersion { get; set; } = DpProtocol.ProtocolVersion;
         public string FilesFolder { get; }
+
+        /// <summary>
+        /// Holds a folder of files for each central unit, named by its id.
+        /// </summary>
+        public string UnitsFolder { get; }
         public int Port { get { return ((IPEndPoint)_listener.LocalEndpoint).Port; } }
 
         public void Start()
@@ -93,7 +101,7 @@ namespace LnHost
                         }
                         catch (Exception e)
                         {
-                            answer = new JsonObject { ["error"] = e.Message, ["source"] = "Host" };
+                            answer = new JsonObject { ["error"] = e.Message, ["source"] = "Host", ["code"] = e.HResult };
                         }
                     }
                     answer["id"] = request["id"]?.DeepClone();
@@ -169,8 +177,50 @@ namespace LnHost
                     Undo();
                     Push(State());
                     return new JsonObject();
+                case "file.recv":
+                    return new JsonObject { ["data"] = Convert.ToBase64String(File.ReadAllBytes(ExistingFile(request))) };
+                case "file.send":
+                    var path = FilePath(request);
+                    Directory.CreateDirectory(Path.GetDirectoryName(path));
+                    File.WriteAllBytes(path, Convert.FromBase64String((string)request["data"]));
+                    return new JsonObject();
+                case "file.list":
+                    path = FilePath(request);
+                    if (!Directory.Exists(path))
+                        throw new DirectoryNotFoundException("No such folder: " + request["path"]);
+                    var entries = new DirectoryInfo(path).GetFileSystemInfos().OrderBy(f => f.Name, StringComparer.Ordinal);
+                    return new JsonObject { ["files"] = new JsonArray(entries.Select(f => (JsonNode)new JsonObject
+                        { ["name"] = f.Name, ["size"] = (f as FileInfo)?.Length ?? 0, ["dir"] = f is DirectoryInfo }).ToArray()) };
+                case "file.remove":
+                    File.Delete(ExistingFile(request));
+                    return new JsonObject();
+                case "file.crc":
+                    using (var stream = File.OpenRead(ExistingFile(request)))
+                        return new JsonObject { ["crc"] = CRC32.Compute(stream) };
             }
             return Error("Unknown request " + op);
+        }
+
+        /// <summary>
+        /// The file a request's path names: under the server's files, or under the files of the
+        /// central unit it targets. Slashes are the separators, doubled or leading ones are
+        /// dropped, and a path that leads outside those files is refused.
+        /// </summary>
+        private string FilePath(JsonObject request)
+        {
+            var root = Path.GetFullPath(request["target"] == null ? FilesFolder : Path.Combine(UnitsFolder, ((uint)request["target"]).ToString()));
+            var path = Path.TrimEndingDirectorySeparator(Path.GetFullPath(Path.Combine(root, ((string)request["path"]).TrimStart('/'))));
+            if (path != root && !path.StartsWith(root + Path.DirectorySeparatorChar))
+                throw new UnauthorizedAccessException("Outside the files: " + request["path"]);
+            return path;
+        }
+
+        private string ExistingFile(JsonObject request)
+        {
+            var path = FilePath(request);
+            if (!File.Exists(path))
+                throw new FileNotFoundException("No such file: " + request["path"]);
+            return path;
         }
 
         /// <summary>
