@@ -63,7 +63,7 @@ namespace AppLib
 
         /// <summary>
         /// The views read the colours from dictionary 0 and the role icon styles from dictionary 4,
-        /// and the main window adds its own two after these five; 1 to 3 hold nothing yet.
+        /// and the main window adds its own two after these five; 1 to 3 are empty.
         /// </summary>
         protected override void OnStartup(StartupEventArgs e)
         {
