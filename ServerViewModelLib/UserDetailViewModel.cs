@@ -107,6 +107,8 @@ namespace ServerViewModelLib
                 OnPropertyChanged("SipRtpPort");
                 OnPropertyChanged("IsSipRtpPortAutomatic");
             }
+            else if (e.PropertyName == "role")
+                OnPropertyChanged("User");
         }
     }
 }

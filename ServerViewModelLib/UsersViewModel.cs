@@ -32,7 +32,7 @@ namespace ServerViewModelLib
             CreateUserRootCmd = new RelayCommand(p => CreateUser(), "CreateUser");
             DeleteCmd = new RelayCommand(Delete, p => CanDelete(), "DeleteUser");
             ImportCmd = new RelayCommand(p => Import(), p => CanImport(), "ImportUsers");
-            ExportContextContent = new RelayCommand(Export, p => CanExport(), "ExportUsers");
+            ExportContextContent = new[] { new ContextMenuItem { Command = new RelayCommand(Export, p => CanExport(), "ExportUsers"), Content = SharedStrings.Resources.Users } };
         }
 
         public ObservableCollection<USER> Users { get; } = new ObservableCollection<USER>();
@@ -66,7 +66,11 @@ namespace ServerViewModelLib
         public ICommand CreateUserRootCmd { get; }
         public ICommand DeleteCmd { get; }
         public ICommand ImportCmd { get; }
-        public object ExportContextContent { get; }
+
+        /// <summary>
+        /// The items of the menu's export submenu.
+        /// </summary>
+        public IEnumerable<ContextMenuItem> ExportContextContent { get; }
 
         public void SetUserStateView(bool isStateView)
         {
@@ -186,9 +190,9 @@ namespace ServerViewModelLib
         {
             var role = fields.Length == 7 && fields[6] != "" ? EntityManagerProxy.Manager.GetRepository<ROLE>().Items.FirstOrDefault(r => r.name == fields[6]) : DefaultRole();
             if (fields.Length != 7 || fields[0] == "" || role == null)
-                return "WrongFormat";
+                return "ImportResult_WrongFormat";
             if (_repository.Items.Any(u => u.username == fields[0]))
-                return "UserNameUsed";
+                return "ImportResult_UserNameUsed";
             var user = _repository.New();
             user.username = fields[0];
             user.password = fields[1];
@@ -196,7 +200,7 @@ namespace ServerViewModelLib
             user.surname = fields[3];
             user.email = fields[4];
             user.tel_num = fields[5];
-            return Save(user, role, groups) ? "Imported" : "WrongFormat";
+            return Save(user, role, groups) ? "ImportResult_Imported" : "ImportResult_WrongFormat";
         }
 
         private bool Save(USER user, ROLE role, List<LIFT_GROUP> groups)

@@ -88,7 +88,7 @@ namespace ControlPanel.Tests
                 Messenger.Default.Unregister(this);
 
                 Assert.Equal(3, report.NumberOfAllRecords);
-                Assert.Equal(new[] { "Imported", "WrongFormat", "UserNameUsed" }, report.Data.Select(i => i.Result));
+                Assert.Equal(new[] { "ImportResult_Imported", "ImportResult_WrongFormat", "ImportResult_UserNameUsed" }, report.Data.Select(i => i.Result));
                 Assert.Equal("broken;line", report.Data.ElementAt(1).Record);
                 client.Ui.Run(() =>
                 {
