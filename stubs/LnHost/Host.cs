@@ -4,7 +4,8 @@
 // to every client that opened the database. Its one rule of its own: a USER's username must be
 // unique; a duplicate is kept but reported as an error on that column. It serves the file
 // transactions from data/files (its own files) and data/units/<id> (those of the central unit a
-// request targets).
+// request targets). With UnitFolder set it stands in for a central unit itself instead: it names
+// itself CENTRAL_UNIT, serves that folder's files, logs in by the unit's password and restarts.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -16,6 +17,7 @@ using System.Text.Json;
 using System.Text.Json.Nodes;
 using System.Threading;
 using pclibCS.Database.Model;
+using pclibCS.External;
 using pclibCS.Protocol;
 
 namespace LnHost
@@ -28,6 +30,7 @@ namespace LnHost
         private readonly Dictionary<(string, uint, string), string> _errors = new Dictionary<(string, uint, string), string>();
         private SortedDictionary<string, SortedDictionary<uint, GenTableBase>> _tables;
         private string _committed;
+        private bool _restart;
 
         public Host(string dataFolder, int port)
         {
@@ -49,6 +52,12 @@ namespace LnHost
         /// Holds a folder of files for each central unit, named by its id.
         /// </summary>
         public string UnitsFolder { get; }
+
+        /// <summary>
+        /// The files of the central unit the host stands in for; null when it stands in for the
+        /// server.
+        /// </summary>
+        public string UnitFolder { get; set; }
         public int Port { get { return ((IPEndPoint)_listener.LocalEndpoint).Port; } }
 
         public void Start()
@@ -106,6 +115,13 @@ namespace LnHost
                     }
                     answer["id"] = request["id"]?.DeepClone();
                     session.Send(answer);
+                    lock (_lock)
+                        if (_restart)
+                        {
+                            _restart = false;
+                            foreach (var other in _sessions)
+                                other.Client.Client.Shutdown(SocketShutdown.Both);
+                        }
                 }
             }
             catch (IOException)
@@ -122,11 +138,11 @@ namespace LnHost
             switch (op)
             {
                 case "hello":
-                    return new JsonObject { ["host"] = Description, ["version"] = ProtocolVersion };
+                    return new JsonObject { ["host"] = UnitFolder == null ? Description : "CENTRAL_UNIT", ["version"] = ProtocolVersion };
                 case "ping":
                     return new JsonObject();
                 case "login":
-                    session.LoggedIn = Rows("USER").Any(u =>
+                    session.LoggedIn = UnitFolder != null ? UnitPasswordMatches((string)request["password"]) : Rows("USER").Any(u =>
                         Text(u, "username") == (string)request["user"] && Text(u, "password") == (string)request["password"]);
                     return session.LoggedIn ? new JsonObject() : Error("Wrong user name or password");
             }
@@ -183,6 +199,7 @@ namespace LnHost
                     var path = FilePath(request);
                     Directory.CreateDirectory(Path.GetDirectoryName(path));
                     File.WriteAllBytes(path, Convert.FromBase64String((string)request["data"]));
+                    _restart = UnitFolder != null && (string)request["path"] == "/proc/shell" && File.ReadAllText(path).StartsWith("restart 1");
                     return new JsonObject();
                 case "file.list":
                     path = FilePath(request);
@@ -208,11 +225,21 @@ namespace LnHost
         /// </summary>
         private string FilePath(JsonObject request)
         {
-            var root = Path.GetFullPath(request["target"] == null ? FilesFolder : Path.Combine(UnitsFolder, ((uint)request["target"]).ToString()));
+            var root = Path.GetFullPath(UnitFolder ?? (request["target"] == null ? FilesFolder : Path.Combine(UnitsFolder, ((uint)request["target"]).ToString())));
             var path = Path.TrimEndingDirectorySeparator(Path.GetFullPath(Path.Combine(root, ((string)request["path"]).TrimStart('/'))));
             if (path != root && !path.StartsWith(root + Path.DirectorySeparatorChar))
                 throw new UnauthorizedAccessException("Outside the files: " + request["path"]);
             return path;
+        }
+
+        /// <summary>
+        /// A central unit takes any user name, and until its password is set (proc/setpwd holds the
+        /// first 30 characters of its hash) any password.
+        /// </summary>
+        private bool UnitPasswordMatches(string password)
+        {
+            var file = Path.Combine(UnitFolder, "proc", "setpwd");
+            return !File.Exists(file) || File.ReadAllText(file) == Externals.ComputeHash(password).Substring(0, 30);
         }
 
         private string ExistingFile(JsonObject request)

@@ -156,16 +156,14 @@ namespace CentralModelLib.Model
             // "abcd".
             switch (this.Type)
             {
-                case SettingsType.Int16Type:
-                case SettingsType.Int32Type:
+                case SettingsType.IntegerType:
+                case SettingsType.LongIntegerType:
                     if (this.Validator.MaxVal != null)
-                        Value = System.Math.Min((long)Value, this.Validator.MaxVal.Value);
+                        Value = System.Math.Min((long)Value, (long)this.Validator.MaxVal);
                     if (this.Validator.MinVal != null)
-                        Value = System.Math.Max((long)Value, this.Validator.MinVal.Value);
+                        Value = System.Math.Max((long)Value, (long)this.Validator.MinVal);
                     break;
                 case SettingsType.StringType:
-                case SettingsType.MacAddrStringType:
-                case SettingsType.IpAddrStringType:
                 case SettingsType.MaskedStringType:
                     {
                         if (Value != null)

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Xml.Serialization;
 
-using luaLibCS.External;
+using static luaLibCS.External;
 using luaLibCS.Generated.Enums;
 
 namespace CentralModelLib.Model

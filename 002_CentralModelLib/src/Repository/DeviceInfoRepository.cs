@@ -445,9 +445,8 @@ namespace CentralModelLib.Repository
 
 
         /// <summary>
-        /// tmpFileHelper must already point to a file from an earlier operation, because this
-        /// method does not create one. The device receives the first 30 characters of the hash of
-        /// NewPassword, not the password itself.
+        /// The device receives the first 30 characters of the hash of NewPassword, not the password
+        /// itself.
         /// </summary>
         public void SavePasswordToDevice(EventHandler<RepositoryResultEventArgs> doneAction)
         {
@@ -480,6 +479,7 @@ namespace CentralModelLib.Repository
 
             seq.BusyString = SharedStrings.Resources.ConfigurationRepositoryLoadingBusyString;
            
+            tmpFileHelper = new FileInfo(Path.GetTempFileName());
             // The constant has the value 30 and is used here only as a length.
             File.WriteAllText(tmpFileHelper.FullName, pclibCS.External.Externals.ComputeHash(_deviceInfo.NewPassword).Substring(0, EXT_DATA_UNIT_TYPE_RS232));
             seq.Add(new pclibCS.Protocol.Transactions.SendFile("/proc/setpwd", tmpFileHelper.FullName));
@@ -500,8 +500,7 @@ namespace CentralModelLib.Repository
 
 
         /// <summary>
-        /// Restarts the unit by sending a shell command file to /proc/shell. Like the password
-        /// change, this reuses the existing tmpFileHelper file.
+        /// Restarts the unit by sending a shell command file to /proc/shell.
         /// </summary>
         public void RestartDevice(EventHandler<RepositoryResultEventArgs> doneAction)
         {
@@ -528,6 +527,7 @@ namespace CentralModelLib.Repository
             seq.TargetId = TargetId;
             seq.Tunnel = TargetTunnel;
             
+            tmpFileHelper = new FileInfo(Path.GetTempFileName());
             File.WriteAllText(tmpFileHelper.FullName, RESTART_LINE);
             seq.Add(new pclibCS.Protocol.Transactions.SendFile("/proc/shell", tmpFileHelper.FullName));
 

@@ -73,12 +73,11 @@ namespace CentralModelLib.Repository
                 catch{}
             }
 
-            // Success comes from the first transaction alone, and the "not loaded" text is sent
-            // even when Success is true.
+            // Success comes from the first transaction alone.
             RepositoryResultEventArgs args = new RepositoryResultEventArgs
             {
                 Success = !((TransactionsColl)s).Transactions[0].Error,
-                Info = "License was not loaded."
+                Info = s.Transactions[0].Error ? "License was not loaded." : "License was loaded."
             };
 
             OnRepoChanged(args);

@@ -24,19 +24,21 @@ namespace CentralModelLib.Repository
         public override void LoadFromDevice(EventHandler<RepositoryResultEventArgs> doneAction)
         {
             FileInfo tmpFileHelper = new FileInfo(Path.GetTempFileName()); tmpFileHelper.Attributes = FileAttributes.Temporary;
-            
-            // The done callback is never called and errors raise no event; the listener only hears
-            // of success through OnRepoChanged.
+            SetDoneAction(doneAction);
+
+            // The listener only hears of success, through OnRepoChanged; the done action hears of
+            // either.
             Sequence seq = new Sequence(true, (coll) =>
            {
-               if (coll.Success)
-                   if (OpenFile(tmpFileHelper.FullName))
+               bool ok = coll.Success && OpenFile(tmpFileHelper.FullName);
+                   if (ok)
                    {
                        // The temp file is deleted only after a successful parse; otherwise it
                        // stays.
                        File.Delete(tmpFileHelper.FullName);
                        OnRepoChanged(new RepositoryResultEventArgs { Success = true });
                    }
+               Done(new RepositoryResultEventArgs { Success = ok });
            });
 
             seq.TargetId = TargetId;

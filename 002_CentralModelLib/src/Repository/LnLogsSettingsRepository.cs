@@ -61,7 +61,7 @@ namespace CentralModelLib.Repository
 
         private string GetFileName(string fileName)
         {
-            return Path.Combine(Settings.CommonSettings.ProgramConfigCompanyAndProductAndAppPath, fileName + ".config");
+            return Path.Combine(AppLib.Settings.CommonSettings.ProgramConfigCompanyAndProductAndAppPath, fileName + ".config");
         }
 
         private void SetDefaults()

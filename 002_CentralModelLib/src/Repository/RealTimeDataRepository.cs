@@ -84,6 +84,7 @@ namespace CentralModelLib.Repository
             SerialNr = serialNr != null ? serialNr : string.Empty;
             SetDoneAction(doneAction);
             Sequence seq = new Sequence(doneCb: loadFromDeviceDone);
+            seq.TargetId = TargetId;
             seq.Tunnel = TargetTunnel;
             FileInfo monitorFile = GetMonitorFile(serialNr);
             // The device's "/proc/monitor" is copied to the local per-serial file that the watcher

@@ -1,0 +1,8 @@
+namespace pclibCS
+{
+    public enum CentralUnitType
+    {
+        CENTRAL_HW_UNKNOWN,
+        Main
+    }
+}
