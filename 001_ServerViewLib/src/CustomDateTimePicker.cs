@@ -1,5 +1,6 @@
 namespace ServerViewLib
 {
+    using System.Globalization;
     using System.Threading;
     using Telerik.Windows.Controls;
 
@@ -13,11 +14,10 @@ namespace ServerViewLib
     {
         public CustomDateTimePicker()
         {
-            // The culture object itself is changed here, not a copy, so the pattern changes also
-            // affect that culture wherever else it is used.
-            Culture = Thread.CurrentThread.CurrentUICulture;
-            Culture.DateTimeFormat.LongTimePattern = Resources.LongTimeFormat;
-            Culture.DateTimeFormat.ShortTimePattern = Resources.ReportingTimeFormat;
+            // A copy of the UI culture, which is read-only, so the patterns change only here.
+            Culture = (CultureInfo)Thread.CurrentThread.CurrentUICulture.Clone();
+            Culture.DateTimeFormat.LongTimePattern = SharedStrings.Resources.LongTimeFormat;
+            Culture.DateTimeFormat.ShortTimePattern = SharedStrings.Resources.ReportingTimeFormat;
         }
     }
 }
