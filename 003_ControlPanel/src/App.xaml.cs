@@ -61,7 +61,7 @@ namespace ControlPanel
          base.OnStartup(e);
 
          logger.Info("Creation of the MainWindowRepository class");
-         var progDir = Settings.CommonSettings.ProgramConfigCompanyAndProductAndAppPath;
+         var progDir = AppLib.Settings.CommonSettings.ProgramConfigCompanyAndProductAndAppPath;
          _mainWindowRepository = new MainWindowRepository(Path.Combine(progDir, "mainWindow.config"));
 
          logger.Info("Setting of the current culture.");

@@ -118,7 +118,7 @@ public class MainMenuViewModel : System.ComponentModel.INotifyPropertyChanged
 
                 if (SelectedMenuItem != null)
                 {
-                    NewMenuItem item = SelectedMenuItem.Items.FirstOrDefault(x => x.Page is StorageManagerView);
+                    NewMenuItem item = SelectedMenuItem.Items.FirstOrDefault(x => x.Page is MapsManagerView);
                     if(item != null)
                     {
                         SelectedSubMenuItem = item;

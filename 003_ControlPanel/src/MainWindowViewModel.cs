@@ -203,12 +203,13 @@ namespace ControlPanel
                             var type = Type.GetType(lw.WindowType);
                             // A saved layout may contain views the current user may no longer
                             // open, so those entries are skipped instead of being created.
-                            if ((type == typeof(UsersView) && (!LoggedUser.User.IsAdmin || !LoggedUser.User.Rights.UserManagement))
-                                || (type == typeof(RolesView) && (!LoggedUser.User.IsAdmin || !LoggedUser.User.Rights.RoleManagement))
-                                || (type == typeof(ServerViewLib.Configuration.CallServer.CallServerView) && (!LoggedUser.User.IsAdmin || !LoggedUser.User.Rights.CheckingCallsSettings))
-                                || (type == typeof(AlarmCallView) && (!LoggedUser.User.IsAdmin || !LoggedUser.User.Rights.LogsAlarmCalls))
-                                || (type == typeof(CheckingCallView) && (!LoggedUser.User.IsAdmin || !LoggedUser.User.Rights.LogsCheckingCalls))
-                                || (type == typeof(ErrorCallsView) && (!LoggedUser.User.IsAdmin || !LoggedUser.User.Rights.LogsErrorCalls)))
+                            if ((type == typeof(UsersView) && !(LoggedUser.User.IsAdmin || LoggedUser.User.Rights.UserManagement))
+                                || (type == typeof(RolesView) && !(LoggedUser.User.IsAdmin || LoggedUser.User.Rights.RoleManagement))
+                                || (type == typeof(ServerViewLib.Configuration.CallServer.CallServerView) && !(LoggedUser.User.IsAdmin || LoggedUser.User.Rights.CheckingCallsSettings))
+                                || (type == typeof(AlarmCallView) && !(LoggedUser.User.IsAdmin || LoggedUser.User.Rights.LogsAlarmCalls))
+                                || (type == typeof(CheckingCallView) && !(LoggedUser.User.IsAdmin || LoggedUser.User.Rights.LogsCheckingCalls))
+                                || (type == typeof(OutgoingCallView) && !(LoggedUser.User.IsAdmin || LoggedUser.User.Rights.LogsOutgoingCalls))
+                                || (type == typeof(ErrorCallsView) && !(LoggedUser.User.IsAdmin || LoggedUser.User.Rights.LogsErrorCalls)))
                                 continue;
                             var w = new PinView()
                             {
@@ -344,6 +345,7 @@ namespace ControlPanel
 
         private void _lnMain_BusyStringChanged(string busyString)
         {
+            BusyString = busyString;
         }
 
         private void _lnMain_IsBusyChanged(bool value)
@@ -607,7 +609,7 @@ namespace ControlPanel
                 var filePath = Path.Combine(Path.GetDirectoryName(Assembly.GetCallingAssembly().Location), _USERS_CSV);
                 try
                 {
-                    System.Diagnostics.Process.Start(filePath);
+                    System.Diagnostics.Process.Start(new ProcessStartInfo(filePath) { UseShellExecute = true });
                 }
                 catch { }
 
@@ -618,7 +620,7 @@ namespace ControlPanel
                 var filePath = Path.Combine(Path.GetDirectoryName(Assembly.GetCallingAssembly().Location), _LIFTS_CSV);
                 try
                 {
-                    System.Diagnostics.Process.Start(filePath);
+                    System.Diagnostics.Process.Start(new ProcessStartInfo(filePath) { UseShellExecute = true });
                 }
                 catch { }
 
@@ -629,7 +631,7 @@ namespace ControlPanel
                 var filePath = Path.Combine(Path.GetDirectoryName(Assembly.GetCallingAssembly().Location), _GENERAL_XLS);
                 try
                 {
-                    System.Diagnostics.Process.Start(filePath);
+                    System.Diagnostics.Process.Start(new ProcessStartInfo(filePath) { UseShellExecute = true });
                 }
                 catch { }
             }, "General");
@@ -676,7 +678,7 @@ namespace ControlPanel
                     // closes.
                     Process.Start(new ProcessStartInfo(
                         Path.GetDirectoryName(Application.ResourceAssembly.Location) + "\\Restarter.exe",
-                        Process.GetCurrentProcess().Id + " \"" + Application.ResourceAssembly.Location + "\"")
+                        Process.GetCurrentProcess().Id + " \"" + Environment.ProcessPath + "\"")
                     { UseShellExecute = false, CreateNoWindow = true });
                     _lnMain.ForcedLogout = true;
                     // Suppresses the close confirmation in _window_Closing, because the user
@@ -764,8 +766,9 @@ namespace ControlPanel
                 _lnMain.ForcedLogout = false;
             }
 
-            // Dispose stops the license timer, disconnects and resets the model before the connect
-            // screen is shown.
+            // The pinned windows are saved while they are still open; Dispose then stops the
+            // license timer, disconnects and resets the model before the connect screen is shown.
+            SaveLayout();
             Dispose();
             SetState(MainWindowState.Connect);
         }
@@ -823,7 +826,7 @@ namespace ControlPanel
         private bool CanUndoAll()
         {
             // Enabled if either the server or the local model holds changes that can be undone.
-            return _lnMain.DbCanUndoAll() || EntityManagerProxy.Manager.CanUndoAll();
+            return _lnMain.DbCanUndoAll() || EntityManagerProxy.Manager?.CanUndoAll() == true;
         }
 
         private void SetState(MainWindowState state)

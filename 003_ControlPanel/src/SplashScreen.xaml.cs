@@ -45,7 +45,7 @@ namespace ControlPanel
         {
             try
             {
-                Process.Start("https://www.vendor.example/en_GB/eula");
+                Process.Start(new ProcessStartInfo("https://www.vendor.example/en_GB/eula") { UseShellExecute = true });
             }
             catch
             {

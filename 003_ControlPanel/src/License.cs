@@ -1,0 +1,94 @@
+using System;
+using System.Collections.ObjectModel;
+using System.Collections.Specialized;
+using System.Linq;
+using serverModelLib.Model;
+using ServerViewModelLib;
+
+namespace ControlPanel
+{
+    /// <summary>
+    /// The server's licence: the users and intercoms its LICENSE row grants against those in use.
+    /// A group type licence grants them per lift group (LIFT_GROUP.license_users/_intercoms).
+    /// </summary>
+    public class License : IDisposable
+    {
+        private static License _instance;
+        private readonly ObservableCollection<LICENSE> _licenses;
+        private readonly ObservableCollection<USER> _users;
+        private readonly ObservableCollection<LIFT> _lifts;
+        private readonly ObservableCollection<LIFT_GROUP> _groups;
+
+        public event Action LicenseChanged;
+
+        private License()
+        {
+            var manager = EntityManagerProxy.Manager;
+            _licenses = manager.GetRepository<LICENSE>().Items;
+            _users = manager.GetRepository<USER>().Items;
+            _lifts = manager.GetRepository<LIFT>().Items;
+            _groups = manager.GetRepository<LIFT_GROUP>().Items;
+            foreach (var collection in new INotifyCollectionChanged[] { _licenses, _users, _lifts, _groups })
+                collection.CollectionChanged += Changed;
+        }
+
+        /// <summary>
+        /// The session's licence; a new one after Dispose.
+        /// </summary>
+        public static License Instance
+        {
+            get { return _instance ?? (_instance = new License()); }
+        }
+
+        public static int Users
+        {
+            get { return Instance.IsGroupTypeLicense ? Instance._groups.Sum(g => g.license_users) : Instance.Row?.users ?? 0; }
+        }
+
+        public static int Intercoms
+        {
+            get { return Instance.IsGroupTypeLicense ? Instance._groups.Sum(g => g.license_intercoms) : Instance.Row?.lifts ?? 0; }
+        }
+
+        public static int UsersUsed
+        {
+            get { return Instance._users.Count; }
+        }
+
+        public static int IntercomsUsed
+        {
+            get { return Instance._lifts.Count; }
+        }
+
+        public bool IsGroupTypeLicense
+        {
+            get { return ServerViewModelLib.ConfigManagerViewModel.IsGroupLicense; }
+        }
+
+        /// <summary>
+        /// The hours of temporary use left before the functions are limited.
+        /// </summary>
+        public int TemporaryHoursToExpire
+        {
+            get { return Row == null ? 0 : Row.expire_hours - Row.used_temporary_hours; }
+        }
+
+        private LICENSE Row
+        {
+            get { return _licenses.FirstOrDefault(); }
+        }
+
+        public void Dispose()
+        {
+            foreach (var collection in new INotifyCollectionChanged[] { _licenses, _users, _lifts, _groups })
+                collection.CollectionChanged -= Changed;
+            if (_instance == this)
+                _instance = null;
+        }
+
+        private void Changed(object sender, NotifyCollectionChangedEventArgs e)
+        {
+            LicenseChanged?.Invoke();
+        }
+    }
+}
