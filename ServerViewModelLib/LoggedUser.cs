@@ -37,6 +37,9 @@ namespace ServerViewModelLib
         }
 
         public bool LiftManagement { get { return _role?.lift_management == 1; } }
+        public bool LiftManagementCreateLift { get { return _role?.lift_management_create_lift == 1; } }
+        public bool LiftManagementDeleteLift { get { return _role?.lift_management_delete_lift == 1; } }
+        public bool ImportLifts { get { return _role?.import_lifts == 1; } }
         public bool UserManagement { get { return _role?.user_management == 1; } }
         public bool RoleManagement { get { return _role?.role_management == 1; } }
         public bool GroupManagement { get { return _role?.group_management == 1; } }
