@@ -29,7 +29,7 @@ namespace ServerViewModelLib
         /// The results an ImportItem holds: SharedStrings keys.
         /// </summary>
         public const string Imported = "ImportResult_Imported";
-        public const string WrongFormat = "ImportResult_WrongFormat";
+        public const string WrongFormat = "WrongFormat";
 
         public ImportReportViewModel(IEnumerable<ImportItem> items, int numberOfAllRecords)
         {
