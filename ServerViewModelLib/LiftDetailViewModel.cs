@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
 using System.Windows.Input;
 using AppLib;
 using GalaSoft.MvvmLight.Messaging;
@@ -48,6 +49,11 @@ namespace ServerViewModelLib
         public RowCollection<CheckingCall> CheckingCalls { get; }
         public RowCollection<AlarmCall> AlarmCalls { get; }
         public RowCollection<ErrorCall> ErrorCalls { get; }
+
+        /// <summary>
+        /// The groups a lift can be in.
+        /// </summary>
+        public ObservableCollection<LIFT_GROUP> Groups { get { return EntityManagerProxy.Manager.GetRepository<LIFT_GROUP>().Items; } }
 
         /// <summary>
         /// Opens the editor of the lift's telephone number: CREATE when it has none, else EDIT.

@@ -43,6 +43,7 @@ namespace ServerViewModelLib
             DisconnectAllLiftsCmd = new RelayCommand(p => DisconnectAllLifts(), p => _connections != null, "DisconnectAllLifts");
             ZoomInCmd = new RelayCommand(p => TileSize += 50, p => TileSize < 500, "ZoomIn");
             ZoomOutCmd = new RelayCommand(p => TileSize -= 50, p => TileSize > 100, "ZoomOut");
+            ExportContextContent = new[] { new ContextMenuItem { Command = new RelayCommand(p => Export(null), p => CanExport(), "ExportLifts"), Content = "CSV" } };
         }
 
         public RowCollection<Lift> Lifts { get; }
@@ -92,6 +93,11 @@ namespace ServerViewModelLib
         public ICommand DisconnectAllLiftsCmd { get; }
         public ICommand ZoomInCmd { get; }
         public ICommand ZoomOutCmd { get; }
+
+        /// <summary>
+        /// The export submenu of the menu item.
+        /// </summary>
+        public IEnumerable<ContextMenuItem> ExportContextContent { get; }
 
         public void SetLiftStateView(bool isLiftStateView)
         {
@@ -260,10 +266,13 @@ namespace ServerViewModelLib
 
         /// <summary>
         /// Starts the surveillance: each lift follows whether the server holds a CONNECTION to it.
-        /// The connections are the server's (read-only here), so this connects nothing itself.
+        /// The connections are the server's (read-only here), so this connects nothing itself. The
+        /// page starts it each time it is loaded.
         /// </summary>
         private void ConnectAllLifts()
         {
+            if (_connections != null)
+                return;
             _connections = EntityManagerProxy.Manager.GetRepository<CONNECTION>().Items;
             _connections.CollectionChanged += ConnectionsChanged;
             ConnectionsChanged(null, null);
