@@ -12,7 +12,7 @@ namespace ServerViewLib
     /// <summary>
     /// Lógica de interacción para ErrorCallsView.xaml
     /// </summary>
-    public partial class ErrorCallsView : Page, IResetFilter
+    public partial class ErrorCallsView : Page, System.IDisposable, IResetFilter, IExport
     {
         ErrorCallsViewModel ecvm;
 

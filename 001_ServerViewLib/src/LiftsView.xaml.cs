@@ -151,6 +151,7 @@ namespace ServerViewLib
         {
             ListBox lor = (ListBox)sender;
             LiftsViewModel vm = (LiftsViewModel)this.DataContext;
+            ldvm.Lift = lor.SelectedItem as Lift;
             // A change that leaves exactly one item selected is not handled here.
             if (lor.SelectedItems.Count > 1)
             {
@@ -220,9 +221,9 @@ namespace ServerViewLib
 
         public bool CanExecuteExport()
         {
-            // Indexes 2 and 3 are the callGrid and alarmGrid tabs in LiftDetailView. Reordering
-            // those tabs changes which export runs.
-            if (ldvm.SelectedTabIndex == 2 || ldvm.SelectedTabIndex == 3)
+            // Indexes 2, 3 and 4 are the callGrid, alarmGrid and errorGrid tabs in LiftDetailView.
+            // Reordering those tabs changes which export runs.
+            if (ldvm.SelectedTabIndex >= 2 && ldvm.SelectedTabIndex <= 4)
                 return (LoggedUser.User.IsAdmin || LoggedUser.User.Rights.ExportCalls);
             else
                 return vm.CanExport();
@@ -230,7 +231,7 @@ namespace ServerViewLib
 
         public void ExecuteExport()
         {
-            if (ldvm.SelectedTabIndex == 2 || ldvm.SelectedTabIndex == 3)
+            if (ldvm.SelectedTabIndex >= 2 && ldvm.SelectedTabIndex <= 4)
                 vLiftDetail.ExportCalls();
             else
                 vm.Export(null);
