@@ -73,7 +73,7 @@ namespace ServerViewModelLib
         }
 
         /// <summary>
-        /// More than one lift is selected: the view shows their state instead of one lift's detail.
+        /// More than one lift is selected: the view hides the detail of one.
         /// </summary>
         public bool IsLiftStateView
         {
