@@ -124,7 +124,7 @@ namespace LnHost
                         }
                 }
             }
-            catch (IOException)
+            catch (Exception e) when (e is IOException || e is ObjectDisposedException)
             {
             }
             lock (_lock)
