@@ -2,6 +2,7 @@ using System;
 using System.Collections.Concurrent;
 using System.Diagnostics;
 using System.IO;
+using System.Reflection;
 using System.Threading;
 using AppLib;
 using pclibCS;
@@ -108,6 +109,8 @@ namespace ControlPanel.Tests
         public TestClient(TestHost host, string user = "admin", string password = "admin")
         {
             Protocol = new DpProtocol();
+            // The latest client's connection is the program's one, which DpProtocol.GetInstance() gives.
+            typeof(DpProtocol).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, Protocol);
             Main = new LnMain(Protocol) { Dispatcher = Ui, RemoteHostSupportedDescription = "SERVER", LocalClientDescription = "CONTROL_PANEL" };
             Main.UseDatabase(new ModelMapper(Protocol));
             LastState = Connect(host.Host.Port, user, password);
