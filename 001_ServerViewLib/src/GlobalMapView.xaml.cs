@@ -164,7 +164,7 @@ namespace ServerViewLib
             // Any failure to open the browser is swallowed so the page keeps running.
             try
             {
-                System.Diagnostics.Process.Start(url);
+                System.Diagnostics.Process.Start(new ProcessStartInfo(url) { UseShellExecute = true });
             }
             catch
             {

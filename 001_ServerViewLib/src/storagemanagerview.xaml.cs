@@ -2,7 +2,7 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using ServerViewModelLib;
-using ServerViewModelLib.Storages;
+using static ServerViewModelLib.Storages;
 
 namespace ServerViewLib
 {

@@ -3,7 +3,6 @@ using System.Windows;
 using System.Windows.Controls;
 using ServerViewModelLib;
 using SViewModelLib = ServerViewModelLib;
-using PCLibCS;
 
 namespace ServerViewLib.Configuration.ConfigManager
 {
