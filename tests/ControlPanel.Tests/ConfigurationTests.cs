@@ -172,6 +172,56 @@ namespace ControlPanel.Tests
                 client.Ui.Run(() => viewer.DeleteCmd.Execute(null));
                 client.Ui.WaitFor(() => viewer.Files.Count == 0);
                 Assert.False(File.Exists(Path.Combine(host.Host.FilesFolder, "site", "plans", "a.png")));
+                Storages.PlansStorage = null;
+            }
+        }
+
+        [Fact]
+        public void TheGlobalMapListsTheLiftsWithAGeocodeAndItsFilterNarrowsThem()
+        {
+            using (var host = new TestHost())
+            using (var client = new TestClient(host))
+            {
+                var groups = client.Ui.Run(() => client.Model.GetRepository<LIFT_GROUP>().Items);
+                client.Ui.WaitFor(() => groups.Count == 1);
+                client.Ui.Run(() =>
+                {
+                    var repo = client.Model.GetRepository<LIFT>();
+                    foreach (var (name, geocode) in new[] { ("A", "48.1486,17.1077"), ("B", "49.2,16.6"), ("C", "") })
+                    {
+                        var lift = repo.New();
+                        lift.name = name;
+                        lift.geocode = geocode;
+                        repo.Save(lift);
+                        if (name == "A")
+                            lift.lift_group = groups[0];
+                    }
+                });
+                var vm = client.Ui.Run(() => new GlobalMapViewModel());
+                client.Ui.WaitFor(() => vm.Lifts.Count == 2);
+                Assert.Equal(new[] { "48.1486,17.1077", "49.2,16.6" }, vm.Lifts.Select(i => i.Location));
+                string centre = null;
+                vm.LiftSelectionChanged += location => centre = location;
+                vm.SelectedLift = vm.Lifts[1];
+                Assert.Equal("49.2,16.6", centre);
+
+                // The dialog edits a copy; the page takes it only when it differs.
+                var dialog = new FilterViewModel(new FilterFactory(vm.Filter));
+                dialog.Filter.LiftGroup = groups[0];
+                Assert.False(vm.Filter.Equals(dialog.Filter));
+                client.Ui.Run(() =>
+                {
+                    vm.Filter = new FilterFactory(dialog.Filter);
+                    vm.RefereshLifts();
+                    vm.UpdateIsFilterSet();
+                });
+                Assert.True(vm.IsFilterSet);
+                Assert.Equal("A", vm.Lifts.Single().Entity.name);
+
+                client.Ui.Run(() => vm.ResetCmd.Execute(null));
+                Assert.False(vm.IsFilterSet);
+                Assert.Equal(2, vm.Lifts.Count);
+                Assert.NotNull(dialog.Filter.LiftGroup);
             }
         }
     }
