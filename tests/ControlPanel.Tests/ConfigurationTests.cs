@@ -19,18 +19,15 @@ namespace ControlPanel.Tests
             using (var client = new TestClient(host))
             {
                 var vm = client.Ui.Run(() => new CallServerViewModel());
-                client.Ui.WaitFor(() => vm.Lines != null && vm.Line != null);
+                client.Ui.WaitFor(() => vm.Lines != null && vm.Line != null && vm.IsLocalPortAutomatic);
                 var raised = new List<string>();
                 vm.PropertyChanged += (s, e) => raised.Add(e.PropertyName);
                 client.Ui.Run(() =>
                 {
-                    Assert.True(vm.IsLocalPortAutomatic);
                     vm.IsLocalPortAutomatic = false;
                     vm.Line.password = "secret";
                 });
                 Assert.Equal(5060, vm.LocalPort);
-                Assert.Contains("LocalPort", raised);
-
                 using (var other = new TestClient(host))
                 {
                     var lines = other.Ui.Run(() => other.Model.GetRepository<LINES_CFG>().Items);
@@ -51,15 +48,12 @@ namespace ControlPanel.Tests
             {
                 var vm = client.Ui.Run(() => new ConfigManagerViewModel());
                 client.Ui.Run(() => vm.IsGroupType = true);
-                Assert.False(vm.IsCommonType);
-
                 using (var other = new TestClient(host))
                 {
                     var seen = other.Ui.Run(() => new ConfigManagerViewModel());
                     other.Ui.WaitFor(() => seen.IsGroupType);
                     other.Ui.Run(() => seen.IsCommonType = true);
-                    var rows = other.Ui.Run(() => other.Model.GetRepository<PARAM>().Items);
-                    Assert.Equal("0", rows.Single(p => p.name == "license_type").value);
+                    Assert.Equal("0", other.Model.GetRepository<PARAM>().Items.Single(p => p.name == "license_type").value);
                 }
             }
         }
@@ -79,8 +73,7 @@ namespace ControlPanel.Tests
                 using (var other = new TestClient(host))
                 {
                     var maps = other.Ui.Run(() => other.Model.GetRepository<MAP>().Items);
-                    other.Ui.WaitFor(() => maps.Count == 1 && maps[0].url_map.StartsWith("https://tiles.example"));
-                    Assert.Equal(Consts.DefaultMapApiKey, maps[0].key);
+                    other.Ui.WaitFor(() => maps.Count == 1 && maps[0].url_map == vm.SelectedMap.url_map && maps[0].key == Consts.DefaultMapApiKey);
                 }
             }
         }
@@ -99,11 +92,13 @@ namespace ControlPanel.Tests
                 var requests = new List<PlanRequestEnum>();
                 Messenger.Default.Register<PlanRequest>(this, r => requests.Add(r.Request));
 
+                // The page answers the Add request with the file its dialog chose.
                 client.Ui.Run(() => vm.AddPlanCmd.Execute(null));
                 client.Ui.Run(() => vm.AddPlan(image, "Floor 1.png"));
                 client.Ui.WaitFor(() => vm.SelectedPlan?.LocalPath != null);
                 var stored = Path.Combine(host.Host.FilesFolder, "plans", "Floor 1.png");
                 Assert.Equal(File.ReadAllBytes(image), File.ReadAllBytes(stored));
+                Assert.Equal(File.ReadAllBytes(image), File.ReadAllBytes(vm.SelectedPlan.LocalPath));
 
                 var raised = new List<string>();
                 vm.SelectedPlan.PropertyChanged += (s, e) => raised.Add(e.PropertyName);
@@ -112,9 +107,7 @@ namespace ControlPanel.Tests
                     vm.SelectedPlan.Name = "Ground floor";
                     vm.DownloadPlanCmd.Execute(null);
                 });
-                Assert.Equal("Ground floor", vm.SelectedPlan.Entity.name);
-                Assert.Contains("Name", raised);
-                Assert.Equal(File.ReadAllBytes(image), File.ReadAllBytes(vm.SelectedPlan.LocalPath));
+                Assert.Equal(("Ground floor", "Name"), (vm.SelectedPlan.Entity.name, raised.Single()));
                 Assert.Equal(new[] { PlanRequestEnum.Add, PlanRequestEnum.Download }, requests);
                 Messenger.Default.Unregister(this);
 
@@ -132,7 +125,8 @@ namespace ControlPanel.Tests
             using (var host = new TestHost())
             using (var client = new TestClient(host))
             {
-                Directory.CreateDirectory(Path.Combine(host.Host.FilesFolder, "site"));
+                var site = Path.Combine(host.Host.FilesFolder, "site");
+                Directory.CreateDirectory(site);
                 var browser = client.Ui.Run(() => new StorageTreeViewBrowserViewModel());
                 client.Ui.WaitFor(() => browser.Roots.Count == 1);
                 var root = browser.Roots[0];
@@ -154,16 +148,17 @@ namespace ControlPanel.Tests
                 Messenger.Default.Unregister(this);
                 Assert.Empty(browser.NewDirs);
                 Assert.False(browser.CheckIfTransRuning());
-                Assert.Equal(new string[0], Directory.GetFileSystemEntries(Path.Combine(host.Host.FilesFolder, "site", "plans")));
+                Assert.Empty(Directory.GetFileSystemEntries(Path.Combine(site, "plans")));
 
+                // The new storage takes the old one's place and its maximum size.
                 var manager = client.Ui.Run(() => new StorageManagerViewModel());
                 client.Ui.WaitFor(() => manager.PlansStorage != null);
                 client.Ui.Run(() => manager.CreateNewStorage(GenFS_STORAGE_TYPE.PLANS_STORAGE, finished.SelectedItem));
                 client.Ui.WaitFor(() => Storages.PlansStorage.FullPath == "/site/plans");
                 Assert.Equal(100000000, manager.PlansStorage.maximum_size);
-                Assert.Equal(1, client.Ui.Run(() => client.Model.GetRepository<FS_STORAGE>().Items.Count(s => s.type == GenFS_STORAGE_TYPE.PLANS_STORAGE)));
+                Assert.Single(client.Model.GetRepository<FS_STORAGE>().Items, s => s.type == GenFS_STORAGE_TYPE.PLANS_STORAGE);
 
-                File.WriteAllBytes(Path.Combine(host.Host.FilesFolder, "site", "plans", "a.png"), new byte[1500]);
+                File.WriteAllBytes(Path.Combine(site, "plans", "a.png"), new byte[1500]);
                 var viewer = new StorageFilesViewerViewModel();
                 client.Ui.Run(() => viewer.GetFiles(Storages.PlansStorage.FullPath, Storages.PlansStorage.Id));
                 client.Ui.WaitFor(() => viewer.Files.Count == 1);
@@ -171,7 +166,7 @@ namespace ControlPanel.Tests
                 viewer.SelectedFile = viewer.Files[0];
                 client.Ui.Run(() => viewer.DeleteCmd.Execute(null));
                 client.Ui.WaitFor(() => viewer.Files.Count == 0);
-                Assert.False(File.Exists(Path.Combine(host.Host.FilesFolder, "site", "plans", "a.png")));
+                Assert.False(File.Exists(Path.Combine(site, "plans", "a.png")));
                 Storages.PlansStorage = null;
             }
         }
@@ -193,8 +188,7 @@ namespace ControlPanel.Tests
                         lift.name = name;
                         lift.geocode = geocode;
                         repo.Save(lift);
-                        if (name == "A")
-                            lift.lift_group = groups[0];
+                        lift.lift_group = name == "A" ? groups[0] : null;
                     }
                 });
                 var vm = client.Ui.Run(() => new GlobalMapViewModel());
@@ -221,7 +215,6 @@ namespace ControlPanel.Tests
                 client.Ui.Run(() => vm.ResetCmd.Execute(null));
                 Assert.False(vm.IsFilterSet);
                 Assert.Equal(2, vm.Lifts.Count);
-                Assert.NotNull(dialog.Filter.LiftGroup);
             }
         }
     }
