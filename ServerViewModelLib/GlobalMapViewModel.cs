@@ -13,16 +13,16 @@ namespace ServerViewModelLib
     /// </summary>
     public class LiftMapItem
     {
-        public LiftMapItem(LIFT entity)
+        public LiftMapItem(Lift lift)
         {
-            Entity = entity;
+            Lift = lift;
         }
 
-        public LIFT Entity { get; }
+        public Lift Lift { get; }
 
         public string Location
         {
-            get { return Entity.geocode; }
+            get { return Lift.Entity.geocode; }
         }
     }
 
@@ -139,7 +139,11 @@ namespace ServerViewModelLib
             get { return _selectedLift; }
             set
             {
+                if (_selectedLift != null)
+                    _selectedLift.Lift.IsSelected = false;
                 _selectedLift = value;
+                if (value != null)
+                    value.Lift.IsSelected = true;
                 OnPropertyChanged("SelectedLift");
                 LiftSelectionChanged?.Invoke(value?.Location);
             }
@@ -156,18 +160,21 @@ namespace ServerViewModelLib
         /// </summary>
         public void RefereshLifts()
         {
-            foreach (var item in Lifts.Where(i => !IsShown(i.Entity)).ToList())
+            foreach (var item in Lifts.Where(i => !IsShown(i.Lift.Entity)).ToList())
+            {
                 Lifts.Remove(item);
-            foreach (var lift in _lifts.Where(l => IsShown(l) && Lifts.All(i => i.Entity != l)))
-                Lifts.Add(new LiftMapItem(lift));
+                item.Lift.Detach();
+            }
+            foreach (var lift in _lifts.Where(l => IsShown(l) && Lifts.All(i => i.Lift.Entity != l)))
+                Lifts.Add(new LiftMapItem(new Lift(lift)));
         }
 
         /// <summary>
         /// Puts the lift's marker over the others: the layer draws its items in their order.
         /// </summary>
-        public void SetTopMostLift(LIFT lift)
+        public void SetTopMostLift(Lift lift)
         {
-            var item = Lifts.FirstOrDefault(i => i.Entity == lift);
+            var item = Lifts.FirstOrDefault(i => i.Lift == lift);
             if (item != null)
                 Lifts.Move(Lifts.IndexOf(item), Lifts.Count - 1);
         }
@@ -175,6 +182,8 @@ namespace ServerViewModelLib
         protected override void OnDispose()
         {
             _lifts.CollectionChanged -= LiftsChanged;
+            foreach (var item in Lifts)
+                item.Lift.Detach();
         }
 
         private bool IsShown(LIFT lift)

@@ -78,7 +78,7 @@ namespace ServerViewModelLib
     /// A server folder in the storage browser. A folder not listed yet holds one item without a
     /// name, so that it can be expanded.
     /// </summary>
-    public class StorageTreeViewItem : ViewModelBase
+    public class StorageTreeViewItem : ViewModelBase, IHierarchicalItem
     {
         private string _name;
 
@@ -110,6 +110,14 @@ namespace ServerViewModelLib
         public string FullPath
         {
             get { return Parent == null ? Name : Parent.FullPath.TrimEnd('/') + "/" + Name; }
+        }
+
+        /// <summary>
+        /// The names from the root, joined by the tree's path separator.
+        /// </summary>
+        public string Path
+        {
+            get { return Parent == null ? Name : Parent.Path + "\\" + Name; }
         }
 
         internal bool IsFilled { get; set; }
@@ -199,6 +207,7 @@ namespace ServerViewModelLib
             var dir = new StorageTreeViewItem(name, parent, true);
             parent.Items.Add(dir);
             _newDirs.Add(dir);
+            Messenger.Default.Send(new BringItemIntoViewRequest { Message = dir });
         }
 
         /// <summary>

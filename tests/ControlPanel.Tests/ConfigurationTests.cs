@@ -198,6 +198,7 @@ namespace ControlPanel.Tests
                 vm.LiftSelectionChanged += location => centre = location;
                 vm.SelectedLift = vm.Lifts[1];
                 Assert.Equal("49.2,16.6", centre);
+                Assert.True(vm.Lifts[1].Lift.IsSelected);
 
                 // The dialog edits a copy; the page takes it only when it differs.
                 var dialog = new FilterViewModel(new FilterFactory(vm.Filter));
@@ -210,7 +211,7 @@ namespace ControlPanel.Tests
                     vm.UpdateIsFilterSet();
                 });
                 Assert.True(vm.IsFilterSet);
-                Assert.Equal("A", vm.Lifts.Single().Entity.name);
+                Assert.Equal("A", vm.Lifts.Single().Lift.Name);
 
                 client.Ui.Run(() => vm.ResetCmd.Execute(null));
                 Assert.False(vm.IsFilterSet);
