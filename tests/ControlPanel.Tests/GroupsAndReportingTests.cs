@@ -70,7 +70,7 @@ namespace ControlPanel.Tests
                     Assert.Equal(new[] { b }, detail.AssignedLifts);
                     return b;
                 });
-                other.Ui.WaitFor(() => otherLifts.Single(l => l.Id == liftB.Id).lift_group?.name == "Default");
+                other.Ui.WaitFor(() => otherLifts.FirstOrDefault(l => l.Id == liftB.Id)?.lift_group?.name == "Default");
 
                 client.Ui.Run(() =>
                 {
