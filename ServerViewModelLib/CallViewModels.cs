@@ -68,8 +68,8 @@ namespace ServerViewModelLib
         /// </summary>
         public void LoadArchivedCalls(bool ask)
         {
-            if (ask && UserNotifier.Notify?.Invoke(SharedStrings.Resources.MainMenu_LoadCallsFromArchive,
-                SharedStrings.Resources.LoadCallsFromArchiveQuestion, NotificationType.Confirm) != true)
+            if (ask && UserNotifier.Notify?.Invoke(SharedStrings.Resources.LoadCallsFromArchiveQuestion,
+                SharedStrings.Resources.MainMenu_LoadCallsFromArchive, NotificationType.Confirm) != true)
                 return;
             _archiveLoaded = true;
             Calls.Follow(EntityManagerProxy.Manager.GetRepository<TArchive>().Items);

@@ -9,7 +9,8 @@ namespace ControlPanel
 {
     /// <summary>
     /// The server's licence: the users and intercoms its LICENSE row grants against those in use.
-    /// A group type licence grants them per lift group (LIFT_GROUP.license_users/_intercoms).
+    /// A group type licence (the PARAM row the licence type page keeps) grants them per lift group
+    /// (LIFT_GROUP.license_users/_intercoms).
     /// </summary>
     public class License : IDisposable
     {
@@ -18,6 +19,7 @@ namespace ControlPanel
         private readonly ObservableCollection<USER> _users;
         private readonly ObservableCollection<LIFT> _lifts;
         private readonly ObservableCollection<LIFT_GROUP> _groups;
+        private readonly ObservableCollection<PARAM> _params;
 
         public event Action LicenseChanged;
 
@@ -28,7 +30,8 @@ namespace ControlPanel
             _users = manager.GetRepository<USER>().Items;
             _lifts = manager.GetRepository<LIFT>().Items;
             _groups = manager.GetRepository<LIFT_GROUP>().Items;
-            foreach (var collection in new INotifyCollectionChanged[] { _licenses, _users, _lifts, _groups })
+            _params = manager.GetRepository<PARAM>().Items;
+            foreach (var collection in Collections)
                 collection.CollectionChanged += Changed;
         }
 
@@ -62,7 +65,7 @@ namespace ControlPanel
 
         public bool IsGroupTypeLicense
         {
-            get { return ServerViewModelLib.ConfigManagerViewModel.IsGroupLicense; }
+            get { return _params.Any(p => p.name == ConfigManagerViewModel.LicenseTypeParam && p.value == "1"); }
         }
 
         /// <summary>
@@ -78,9 +81,14 @@ namespace ControlPanel
             get { return _licenses.FirstOrDefault(); }
         }
 
+        private INotifyCollectionChanged[] Collections
+        {
+            get { return new INotifyCollectionChanged[] { _licenses, _users, _lifts, _groups, _params }; }
+        }
+
         public void Dispose()
         {
-            foreach (var collection in new INotifyCollectionChanged[] { _licenses, _users, _lifts, _groups })
+            foreach (var collection in Collections)
                 collection.CollectionChanged -= Changed;
             if (_instance == this)
                 _instance = null;

@@ -136,6 +136,7 @@ namespace ControlPanel
 
             _lnMain = lnMain;
             IsBusyWindow.LnMain = lnMain;
+            UserNotifier.Notify = Notifications.UserNotification;
             _window = window;
             _window.Closing += _window_Closing;
             _repository = repository;
