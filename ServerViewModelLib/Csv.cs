@@ -54,6 +54,22 @@ namespace ServerViewModelLib
         }
 
         /// <summary>
+        /// Asks the user for a CSV file to import: its content, null when cancelled, and the number
+        /// of records after its header line.
+        /// </summary>
+        public static MemoryStream AskImportFile(out int records)
+        {
+            records = 0;
+            var dialog = new Microsoft.Win32.OpenFileDialog { Filter = "CSV|*.csv" };
+            if (dialog.ShowDialog() != true)
+                return null;
+            var stream = new MemoryStream(File.ReadAllBytes(dialog.FileName));
+            records = Read(stream).Count - 1;
+            stream.Position = 0;
+            return stream;
+        }
+
+        /// <summary>
         /// Asks the user where to export; null when cancelled.
         /// </summary>
         public static string AskFileName(string defaultName)

@@ -159,13 +159,9 @@ namespace ServerViewModelLib
         /// </summary>
         public void Import()
         {
-            var dialog = new Microsoft.Win32.OpenFileDialog { Filter = "CSV|*.csv" };
-            if (dialog.ShowDialog() != true)
-                return;
-            var stream = new MemoryStream(File.ReadAllBytes(dialog.FileName));
-            var lines = Csv.Read(stream).Count - 1;
-            stream.Position = 0;
-            Messenger.Default.Send(new ImportUserRequest { NumberOfLines = lines, Stream = stream });
+            var stream = Csv.AskImportFile(out var lines);
+            if (stream != null)
+                Messenger.Default.Send(new ImportUserRequest { NumberOfLines = lines, Stream = stream });
         }
 
         /// <summary>
