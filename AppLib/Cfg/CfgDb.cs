@@ -7,7 +7,8 @@ using System.Xml.Schema;
 namespace AppLib.Cfg
 {
     /// <summary>
-    /// A setting's value that spans from StartValue to EndValue.
+    /// A setting's value that spans from StartValue to EndValue; equal to another with the same
+    /// start and end.
     /// </summary>
     public class DateTimeInterval
     {
@@ -17,6 +18,16 @@ namespace AppLib.Cfg
         public DateTimeInterval Clone()
         {
             return (DateTimeInterval)MemberwiseClone();
+        }
+
+        public override bool Equals(object obj)
+        {
+            return obj is DateTimeInterval other && other.StartValue == StartValue && other.EndValue == EndValue;
+        }
+
+        public override int GetHashCode()
+        {
+            return HashCode.Combine(StartValue, EndValue);
         }
     }
 

@@ -6,6 +6,8 @@
 // transactions from data/files (its own files) and data/units/<id> (those of the central unit a
 // request targets). With UnitFolder set it stands in for a central unit itself instead: it names
 // itself CENTRAL_UNIT, serves that folder's files, logs in by the unit's password and restarts.
+// A unit takes a sent cfg/settings.xmn as its settings.xml, and grants its log lock (/log/.lock
+// set to the byte 1) at the next read of it, which then holds 1 1 until the lock is set to 0.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -194,12 +196,18 @@ namespace LnHost
                     Push(State());
                     return new JsonObject();
                 case "file.recv":
-                    return new JsonObject { ["data"] = Convert.ToBase64String(File.ReadAllBytes(ExistingFile(request))) };
+                    var path = ExistingFile(request);
+                    var data = File.ReadAllBytes(path);
+                    if ((string)request["path"] == "/log/.lock" && data.SequenceEqual(new byte[] { 1 }))
+                        File.WriteAllBytes(path, new byte[] { 1, 1 });
+                    return new JsonObject { ["data"] = Convert.ToBase64String(data) };
                 case "file.send":
-                    var path = FilePath(request);
+                    path = FilePath(request);
                     Directory.CreateDirectory(Path.GetDirectoryName(path));
                     File.WriteAllBytes(path, Convert.FromBase64String((string)request["data"]));
                     _restart = UnitFolder != null && (string)request["path"] == "/proc/shell" && File.ReadAllText(path).StartsWith("restart 1");
+                    if ((string)request["path"] == "/cfg/settings.xmn")
+                        File.Move(path, Path.ChangeExtension(path, "xml"), true);
                     return new JsonObject();
                 case "file.list":
                     path = FilePath(request);

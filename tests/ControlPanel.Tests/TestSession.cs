@@ -25,8 +25,18 @@ namespace ControlPanel.Tests
 
         public TestDispatcher()
         {
-            new Thread(() => { foreach (var action in _queue.GetConsumingEnumerable()) action(); }) { IsBackground = true }.Start();
+            new Thread(() =>
+            {
+                foreach (var action in _queue.GetConsumingEnumerable())
+                    try { action(); } catch (Exception e) { Error = e; }
+            }) { IsBackground = true }.Start();
         }
+
+        /// <summary>
+        /// The last exception a posted call threw (such as a path into WPF, which does not run
+        /// here); the thread goes on.
+        /// </summary>
+        public Exception Error { get; private set; }
 
         public void BeginInvoke(object sender, Delegate method, object arg)
         {

@@ -205,14 +205,14 @@ namespace CentralModelLib.Repository
                                     ScriptVersion = this._notifRepo.NewNotifications();
                                 }
 
-                                Telerik.Windows.Zip.ZipArchiveEntry settitem = za.Entries.First((it) => it.FullName == "/cfg/settings.xml");
+                                Telerik.Windows.Zip.ZipArchiveEntry settitem = za.Entries.FirstOrDefault((it) => it.FullName == "/cfg/settings.xml");
                                 if (settitem == null)
                                 {
                                     OnRepoChangedAsync(false, "not a cfg file, settings missing!");
                                 }
                                 else
                                 {
-                                    Telerik.Windows.Zip.ZipArchiveEntry schemaitem = za.Entries.First((it) => it.FullName == "scheme.xsd");
+                                    Telerik.Windows.Zip.ZipArchiveEntry schemaitem = za.Entries.FirstOrDefault((it) => it.FullName == "scheme.xsd");
                                     if (schemaitem == null)
                                     {
                                         OnRepoChangedAsync(false, "not a cfg file, schema missing!");

@@ -118,6 +118,7 @@ namespace CentralModelLib.Repository
         {                     
             if (!coll.Success)
             {
+                _waitForLockSeq.Cancel();
                 Done(false);
                 return;
             }
@@ -151,6 +152,7 @@ namespace CentralModelLib.Repository
             }
             catch
             {
+                _waitForLockSeq.Cancel();
                 Done(false);
                 return;
             }

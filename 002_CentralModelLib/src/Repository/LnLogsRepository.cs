@@ -96,6 +96,7 @@ namespace CentralModelLib.Repository
             transactionIdle = false;
 
             downloader.TargetTunnel = TargetTunnel;
+            downloader.TargetId = TargetId;
 
             var ret = downloader.LoadFromDevice(tempFile, (b) =>
             {
@@ -150,11 +151,6 @@ namespace CentralModelLib.Repository
 
         public override bool LoadFromFile(string fileName)
         {
-            // Only the first loaded file gets a watcher; later loads keep watching that first
-            // path.
-            if (_fileWatcher == null && !string.IsNullOrEmpty(fileName))
-                SetFileWatcher(fileName);
-
             LnLogMsg[] logs = Externals.DecodeLogFromFile(fileName, _liftfmtStringsFileName);
 
             if (logs != null)
@@ -163,6 +159,11 @@ namespace CentralModelLib.Repository
                 this.FillLogs();
                 ready = true;
             }
+
+            // Set after SetActLogFileName, which drops the watcher when a downloaded log is
+            // replaced; otherwise later loads keep watching the first path.
+            if (_fileWatcher == null && !string.IsNullOrEmpty(fileName))
+                SetFileWatcher(fileName);
 
             return logs != null;
         }

@@ -102,8 +102,7 @@ namespace CentralModelLib.Repository
         }
 
         /// <summary>
-        /// Lists the unit's voice folder, then downloads it in listingDone. The repo-changed event
-        /// at the end fires at once, before the listing answers.
+        /// Lists the unit's voice folder, then downloads it in listingDone.
         /// </summary>
         public override void LoadFromDevice(System.EventHandler<RepositoryResultEventArgs> doneAction)
         {
@@ -129,11 +128,6 @@ namespace CentralModelLib.Repository
             seq.BusyString = Resources.ListingMessages;
             seq.Add(new Transactions.FileList("/usr/voice/"));
             seq.Start();
-
-            OnRepoChanged(new RepositoryResultEventArgs()
-            {
-                Success = true
-            });
         }
 
         /// <summary>
