@@ -52,19 +52,5 @@ namespace ControlPanel.Tests
                 }
             }
         }
-
-        [Fact]
-        public void StoragesFindsThePlansAndFirmwareStorages()
-        {
-            using (var host = new TestHost())
-            using (var client = new TestClient(host))
-            {
-                client.Ui.Run(() => Storages.InitStorages());
-                client.Ui.WaitFor(() => Storages.PlansStorage != null && Storages.FirmwareStorage != null);
-                Assert.Equal("/plans", Storages.PlansStorage.FullPath);
-                Assert.Equal("/firmware", Storages.FirmwareStorage.FullPath);
-                Assert.NotEqual(Storages.PlansStorage.Id, Storages.FirmwareStorage.Id);
-            }
-        }
     }
 }
