@@ -82,6 +82,22 @@ namespace ServerViewModelLib
         {
             Calls.Follow(EntityManagerProxy.Manager.GetRepository<ALARM_CALL_LAST>().Items);
         }
+
+        /// <summary>
+        /// Shows the call's lift on the intercoms page.
+        /// </summary>
+        public void ShowLift(AlarmCall call)
+        {
+            MenuNavigator.Navigate((IEntityBase)((dynamic)call.Entity).lift, MenuType.Call);
+        }
+
+        /// <summary>
+        /// Shows the call's dispatcher on the users page.
+        /// </summary>
+        public void ShowUser(AlarmCall call)
+        {
+            MenuNavigator.Navigate((IEntityBase)((dynamic)call.Entity).user, MenuType.User);
+        }
     }
 
     public class CheckingCallViewModel : ArchivedCallsViewModelBase<CheckingCall, CHECKING_CALL>

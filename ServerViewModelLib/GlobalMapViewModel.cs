@@ -156,11 +156,11 @@ namespace ServerViewModelLib
         }
 
         /// <summary>
-        /// Drops the lifts no longer shown and adds those now shown, keeping the others and the choice.
+        /// Drops the lifts deleted or no longer shown and adds those now shown, keeping the others and the choice.
         /// </summary>
         public void RefereshLifts()
         {
-            foreach (var item in Lifts.Where(i => !IsShown(i.Lift.Entity)).ToList())
+            foreach (var item in Lifts.Where(i => !_lifts.Contains(i.Lift.Entity) || !IsShown(i.Lift.Entity)).ToList())
             {
                 Lifts.Remove(item);
                 item.Lift.Detach();

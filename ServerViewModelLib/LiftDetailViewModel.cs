@@ -16,6 +16,7 @@ namespace ServerViewModelLib
     {
         private Lift _lift;
         private int _selectedTabIndex;
+        private Plan _localPlan;
 
         public LiftDetailViewModel()
         {
@@ -40,6 +41,7 @@ namespace ServerViewModelLib
             {
                 _lift = value;
                 OnPropertyChanged("Lift");
+                ShowPlan();
                 CheckingCalls.Refresh();
                 AlarmCalls.Refresh();
                 ErrorCalls.Refresh();
@@ -54,6 +56,25 @@ namespace ServerViewModelLib
         /// The groups a lift can be in.
         /// </summary>
         public ObservableCollection<LIFT_GROUP> Groups { get { return EntityManagerProxy.Manager.GetRepository<LIFT_GROUP>().Items; } }
+
+        /// <summary>
+        /// The plans a lift can be placed on.
+        /// </summary>
+        public ObservableCollection<PLAN> Plans { get { return EntityManagerProxy.Manager.GetRepository<PLAN>().Items; } }
+
+        /// <summary>
+        /// The lift's plan, on which a click on its image places the lift.
+        /// </summary>
+        public PLAN Plan
+        {
+            get { return _lift?.Entity.plan; }
+            set { _lift.Entity.plan = value; ShowPlan(); }
+        }
+
+        /// <summary>
+        /// The lift's plan with its image, once received from the plans storage.
+        /// </summary>
+        public Plan LocalPlan { get { return _localPlan; } }
 
         /// <summary>
         /// Opens the editor of the lift's telephone number: CREATE when it has none, else EDIT.
@@ -71,9 +92,12 @@ namespace ServerViewModelLib
             set { _selectedTabIndex = value; OnPropertyChanged("SelectedTabIndex"); }
         }
 
-        public bool IsCheckingCallsSelected { get { return _selectedTabIndex == 2; } }
-        public bool IsAlarmCallsSelected { get { return _selectedTabIndex == 3; } }
-        public bool IsErrorCallsSelected { get { return _selectedTabIndex == 4; } }
+        /// <summary>
+        /// A call tab is selected while a lift is shown: its calls are what the export writes.
+        /// </summary>
+        public bool IsCheckingCallsSelected { get { return _lift != null && _selectedTabIndex == 2; } }
+        public bool IsAlarmCallsSelected { get { return _lift != null && _selectedTabIndex == 3; } }
+        public bool IsErrorCallsSelected { get { return _lift != null && _selectedTabIndex == 4; } }
 
         public void ExportAlarmCalls(IEnumerable<AlarmCall> calls)
         {
@@ -93,6 +117,7 @@ namespace ServerViewModelLib
         protected override void OnDispose()
         {
             Messenger.Default.Unregister<SolverErrorResponse>(this, Solve);
+            _localPlan?.Dispose();
             CheckingCalls.Dispose();
             AlarmCalls.Dispose();
             ErrorCalls.Dispose();
@@ -103,6 +128,16 @@ namespace ServerViewModelLib
             var fileName = Csv.AskFileName(name + "_" + liftName + ".csv");
             if (fileName != null)
                 EntityRow.Write(fileName, calls);
+        }
+
+        private void ShowPlan()
+        {
+            _localPlan?.Dispose();
+            _localPlan = Plan == null ? null : new Plan(Plan);
+            if (_localPlan != null)
+                PlansManagerViewModel.Receive(_localPlan);
+            OnPropertyChanged("Plan");
+            OnPropertyChanged("LocalPlan");
         }
 
         private bool OfLift(IEntityBase call)

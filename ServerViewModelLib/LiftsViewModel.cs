@@ -131,7 +131,7 @@ namespace ServerViewModelLib
         }
 
         /// <summary>
-        /// Deletes the selected lifts.
+        /// Deletes the lifts the list shows selected.
         /// </summary>
         public void Delete(object parameter)
         {
@@ -237,7 +237,7 @@ namespace ServerViewModelLib
 
         private IEnumerable<Lift> SelectedLifts()
         {
-            var selected = Lifts.Where(l => l.IsSelected);
+            var selected = FoundLifts.Where(l => l.IsSelected);
             return selected.Any() || _selectedItem == null ? selected : new[] { (Lift)_selectedItem };
         }
 

@@ -99,6 +99,7 @@ namespace ServerViewModelLib
             _repo.Items.CollectionChanged += RowsChanged;
             _lifts = EntityManagerProxy.Manager.GetRepository<LIFT>().Items;
             _lifts.CollectionChanged += LiftsChanged;
+            LiftsChanged(null, null);
             AddPlanCmd = new RelayCommand(p => AddPlan(), p => CanAddPlan(), "AddPlan");
             DeleteCmd = new RelayCommand(p => Delete(), p => IsPlanSelected(), "DeletePlan");
             ChangePlanCmd = new RelayCommand(p => Request(PlanRequestEnum.Change), p => IsPlanSelected() && CanAddPlan(), "ChangePlan");
@@ -206,6 +207,8 @@ namespace ServerViewModelLib
         {
             _repo.Items.CollectionChanged -= RowsChanged;
             _lifts.CollectionChanged -= LiftsChanged;
+            foreach (var lift in _lifts)
+                lift.PropertyChanged -= LiftChanged;
             foreach (var plan in Plans)
                 plan.Dispose();
         }
@@ -218,7 +221,7 @@ namespace ServerViewModelLib
         /// <summary>
         /// Receives the plan's image into a new local file: the one shown before may still be open.
         /// </summary>
-        private void Receive(Plan plan)
+        internal static void Receive(Plan plan)
         {
             var local = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + Path.GetExtension(plan.FileName));
             var recv = new RecvFile(RemotePath(plan.FileName), local);
@@ -258,9 +261,23 @@ namespace ServerViewModelLib
                 Plans.Add(new Plan(row));
         }
 
+        /// <summary>
+        /// Follows the lifts and the plans they are placed on.
+        /// </summary>
         private void LiftsChanged(object sender, NotifyCollectionChangedEventArgs e)
         {
+            foreach (var lift in _lifts)
+            {
+                lift.PropertyChanged -= LiftChanged;
+                lift.PropertyChanged += LiftChanged;
+            }
             OnPropertyChanged("Lifts");
+        }
+
+        private void LiftChanged(object sender, PropertyChangedEventArgs e)
+        {
+            if (e.PropertyName == "plan")
+                OnPropertyChanged("Lifts");
         }
     }
 }

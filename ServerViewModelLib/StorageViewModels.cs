@@ -229,11 +229,12 @@ namespace ServerViewModelLib
         }
 
         /// <summary>
-        /// A listing or the saving of new folders is running.
+        /// Checks that no listing or saving of new folders is running: false while one is, so the
+        /// browser window is not closed by hand under it.
         /// </summary>
         public bool CheckIfTransRuning()
         {
-            return _running > 0;
+            return _running == 0;
         }
 
         private void Run(System.Action done, params Transaction[] transactions)

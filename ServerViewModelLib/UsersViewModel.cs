@@ -28,6 +28,7 @@ namespace ServerViewModelLib
         {
             _repository = EntityManagerProxy.Manager.GetRepository<USER>();
             _repository.Items.CollectionChanged += UsersChanged;
+            MenuNavigator.NavigatingEntity += NavigatingEntity;
             Search("");
             CreateUserRootCmd = new RelayCommand(p => CreateUser(), "CreateUser");
             DeleteCmd = new RelayCommand(Delete, p => CanDelete(), "DeleteUser");
@@ -104,8 +105,6 @@ namespace ServerViewModelLib
         public void CreateNewUser(IEnumerable<LIFT_GROUP> groups)
         {
             var groupList = groups.ToList();
-            if (groupList.Count == 0)
-                return;
             var n = 1;
             while (_repository.Items.Any(u => u.username == "user" + n))
                 n++;
@@ -180,6 +179,7 @@ namespace ServerViewModelLib
         protected override void OnDispose()
         {
             _repository.Items.CollectionChanged -= UsersChanged;
+            MenuNavigator.NavigatingEntity -= NavigatingEntity;
         }
 
         private string ImportUser(string[] fields, List<LIFT_GROUP> groups)
@@ -221,6 +221,18 @@ namespace ServerViewModelLib
         {
             return new[] { user.username, user.firstname, user.surname }.Concat(user.lift_groups.Select(g => g.name))
                 .Any(s => s != null && s.ToLowerInvariant().Contains(_filter));
+        }
+
+        /// <summary>
+        /// Shows the user the menu navigates to.
+        /// </summary>
+        private void NavigatingEntity(IEntityBase entity)
+        {
+            var user = _repository.Items.FirstOrDefault(u => u == entity);
+            if (user == null)
+                return;
+            Search("");
+            SelectedItem = user;
         }
 
         private void UsersChanged(object sender, NotifyCollectionChangedEventArgs e)

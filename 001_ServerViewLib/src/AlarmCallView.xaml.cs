@@ -63,6 +63,16 @@ namespace ServerViewLib
             ExecuteExport();
         }
 
+        private void ShowLift_Executed(object sender, ExecutedRoutedEventArgs e)
+        {
+            acvm.ShowLift((AlarmCall)e.Parameter);
+        }
+
+        private void ShowUser_Executed(object sender, ExecutedRoutedEventArgs e)
+        {
+            acvm.ShowUser((AlarmCall)e.Parameter);
+        }
+
         #region IExport
 
         /// <summary>

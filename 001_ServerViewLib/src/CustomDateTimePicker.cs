@@ -1,6 +1,5 @@
 namespace ServerViewLib
 {
-    using System.Globalization;
     using System.Threading;
     using Telerik.Windows.Controls;
 
@@ -14,8 +13,9 @@ namespace ServerViewLib
     {
         public CustomDateTimePicker()
         {
-            // A copy of the UI culture, which is read-only, so the patterns change only here.
-            Culture = (CultureInfo)Thread.CurrentThread.CurrentUICulture.Clone();
+            // The culture object itself is changed here, not a copy, so the pattern changes also
+            // affect that culture wherever else it is used.
+            Culture = Thread.CurrentThread.CurrentUICulture;
             Culture.DateTimeFormat.LongTimePattern = SharedStrings.Resources.LongTimeFormat;
             Culture.DateTimeFormat.ShortTimePattern = SharedStrings.Resources.ReportingTimeFormat;
         }

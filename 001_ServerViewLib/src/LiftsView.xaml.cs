@@ -152,7 +152,8 @@ namespace ServerViewLib
             ListBox lor = (ListBox)sender;
             LiftsViewModel vm = (LiftsViewModel)this.DataContext;
             ldvm.Lift = lor.SelectedItem as Lift;
-            // A change that leaves exactly one item selected is not handled here.
+            // The detail shows the selected lift; past that, a change that leaves one item or none
+            // selected is not handled here.
             if (lor.SelectedItems.Count > 1)
             {
                 // With a modifier held, or any change other than one bare addition, the view
@@ -221,9 +222,9 @@ namespace ServerViewLib
 
         public bool CanExecuteExport()
         {
-            // Indexes 2, 3 and 4 are the callGrid, alarmGrid and errorGrid tabs in LiftDetailView.
-            // Reordering those tabs changes which export runs.
-            if (ldvm.SelectedTabIndex >= 2 && ldvm.SelectedTabIndex <= 4)
+            // Indexes 2, 3 and 4 are the callGrid, alarmGrid and errorGrid tabs in LiftDetailView; they
+            // export the calls while a lift is shown. Reordering those tabs changes which export runs.
+            if (ldvm.IsCheckingCallsSelected || ldvm.IsAlarmCallsSelected || ldvm.IsErrorCallsSelected)
                 return (LoggedUser.User.IsAdmin || LoggedUser.User.Rights.ExportCalls);
             else
                 return vm.CanExport();
@@ -231,7 +232,7 @@ namespace ServerViewLib
 
         public void ExecuteExport()
         {
-            if (ldvm.SelectedTabIndex >= 2 && ldvm.SelectedTabIndex <= 4)
+            if (ldvm.IsCheckingCallsSelected || ldvm.IsAlarmCallsSelected || ldvm.IsErrorCallsSelected)
                 vLiftDetail.ExportCalls();
             else
                 vm.Export(null);

@@ -28,10 +28,10 @@ namespace ServerViewLib
         {
             this.InitializeComponent();
             this.DataContext = udvm = new UserDetailViewModel();
-            // Starts with a user that has no rights after the change handler is attached, so this
-            // first load sets the port visibility.
-            udvm.PropertyChanged += udvm_PropertyChanged;
+            // Starts with a user that has no rights before the change handler is attached, so this
+            // first load does not switch port visibility.
             udvm.SetUserWithoutRights();
+            udvm.PropertyChanged += udvm_PropertyChanged;
         }
 
         void udvm_PropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)

@@ -70,17 +70,11 @@ namespace ServerViewLib
 
         private void Window_Closing(object sender, System.ComponentModel.CancelEventArgs e)
         {
-            // A manual close is cancelled while a transfer is running; closes raised by the finish
-            // message skip this check.
-            if(_autoClose == false && (this.treeView.DataContext as StorageTreeViewBrowserViewModel).CheckIfTransRuning())
+            // A manual close is cancelled while CheckIfTransRuning returns false; closes raised by
+            // the finish message skip this check.
+            if(_autoClose == false && (this.treeView.DataContext as StorageTreeViewBrowserViewModel).CheckIfTransRuning() == false)
             {
                 e.Cancel = true;                
-                btnOK.IsEnabled = true;
-            }
-            else
-            {
-                Messenger.Default.Unregister(this);
-                Messenger.Default.Unregister(this.treeView);
             }
         }
     }

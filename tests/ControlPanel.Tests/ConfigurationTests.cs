@@ -147,7 +147,7 @@ namespace ControlPanel.Tests
                 client.Ui.WaitFor(() => finished != null);
                 Messenger.Default.Unregister(this);
                 Assert.Empty(browser.NewDirs);
-                Assert.False(browser.CheckIfTransRuning());
+                Assert.True(browser.CheckIfTransRuning());
                 Assert.Empty(Directory.GetFileSystemEntries(Path.Combine(site, "plans")));
 
                 // The new storage takes the old one's place and its maximum size.
@@ -216,6 +216,28 @@ namespace ControlPanel.Tests
                 client.Ui.Run(() => vm.ResetCmd.Execute(null));
                 Assert.False(vm.IsFilterSet);
                 Assert.Equal(2, vm.Lifts.Count);
+            }
+        }
+
+        [Fact]
+        public void ADeletedLiftLeavesTheGlobalMap()
+        {
+            using (var host = new TestHost())
+            using (var client = new TestClient(host))
+            {
+                var repo = client.Ui.Run(() => client.Model.GetRepository<LIFT>());
+                var lift = client.Ui.Run(() =>
+                {
+                    var l = repo.New();
+                    l.name = "Brno C";
+                    l.geocode = "49.2,16.6";
+                    repo.Save(l);
+                    return l;
+                });
+                var vm = client.Ui.Run(() => new GlobalMapViewModel());
+                client.Ui.WaitFor(() => vm.Lifts.Count == 1);
+                client.Ui.Run(() => repo.Delete(lift));
+                client.Ui.WaitFor(() => vm.Lifts.Count == 0);
             }
         }
     }

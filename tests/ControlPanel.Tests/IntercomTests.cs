@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text;
@@ -139,6 +140,27 @@ namespace ControlPanel.Tests
         }
 
         [Fact]
+        public void DeleteLeavesTheSelectedLiftsTheSearchHides()
+        {
+            using (var s = new Session())
+            {
+                s.Run(() =>
+                {
+                    var vm = new LiftsViewModel();
+                    var lifts = vm.FoundLifts.ToList();
+                    lifts[0].IsSelected = true;
+                    vm.SelectedItem = lifts[0];
+                    vm.SearchText = "L2";
+                    lifts[1].IsSelected = true;
+                    vm.SelectedItem = lifts[1];
+                    vm.Delete(null);
+                    Assert.Equal(new[] { s.L1 }, s.Repo<LIFT>().Items);
+                    vm.Dispose();
+                });
+            }
+        }
+
+        [Fact]
         public void ExportWritesTheLiftListAndImportCreatesTheLiftsInTheChosenGroup()
         {
             using (var s = new Session())
@@ -210,6 +232,76 @@ namespace ControlPanel.Tests
                 s.Run(() => vm.Dispose());
                 Assert.Equal((LoggedUser.User.Entity, "fixed"), (call.solver, call.note));
                 Assert.InRange(call.solution_time, DateTime.Now.AddMinutes(-1), DateTime.Now);
+            }
+        }
+
+        [Fact]
+        public void WithNoLiftShownTheDetailHasNoCallsToExport()
+        {
+            using (var s = new Session())
+            {
+                s.Run(() =>
+                {
+                    var vm = new LiftDetailViewModel { Lift = new Lift(s.L1), SelectedTabIndex = 3 };
+                    Assert.True(vm.IsAlarmCallsSelected);
+                    vm.Lift = null;
+                    Assert.False(vm.IsCheckingCallsSelected || vm.IsAlarmCallsSelected || vm.IsErrorCallsSelected);
+                    vm.Dispose();
+                });
+            }
+        }
+
+        [Fact]
+        public void TheDetailPutsTheLiftOnAPlanWhoseImageItShowsAndThePlansPageShowsItThere()
+        {
+            using (var s = new Session())
+            {
+                s.Run(() => Storages.InitStorages());
+                s.Client.Ui.WaitFor(() => Storages.PlansStorage?.FullPath == "/plans");
+                Directory.CreateDirectory(Path.Combine(s.Host.Host.FilesFolder, "plans"));
+                File.WriteAllBytes(Path.Combine(s.Host.Host.FilesFolder, "plans", "floor.png"), new byte[] { 1, 2, 3 });
+                var plan = s.Add<PLAN>(p => { p.name = "Floor"; p.file_name = "floor.png"; });
+                var plans = s.Run(() => new PlansManagerViewModel());
+                s.Run(() => plans.SelectedPlan = plans.Plans.Single());
+                var raised = new List<string>();
+                plans.PropertyChanged += (o, e) => raised.Add(e.PropertyName);
+
+                var vm = s.Run(() => new LiftDetailViewModel { Lift = new Lift(s.L1) });
+                s.Run(() => vm.Plan = plan);
+                s.Client.Ui.WaitFor(() => vm.LocalPlan.LocalPath != null);
+                Assert.Equal(new byte[] { 1, 2, 3 }, File.ReadAllBytes(vm.LocalPlan.LocalPath));
+                Assert.Contains("Lifts", raised);
+                Assert.Same(s.L1, plans.Lifts.Single());
+                s.Run(() => { vm.Dispose(); plans.Dispose(); });
+            }
+        }
+
+        [Fact]
+        public void AnAlarmCallShowsItsLiftAndItsUserOnTheirPages()
+        {
+            using (var s = new Session())
+            {
+                var admin = LoggedUser.User.Entity;
+                s.Add<ALARM_CALL_LAST>(c => { c.lift = s.L2; c.user = admin; });
+                var menu = new List<MenuType>();
+                // As the main menu does once it shows the page.
+                Action<IEntityBase, MenuType> navigate = (entity, type) => { menu.Add(type); MenuNavigator.NavigateConcreteEntity(entity); };
+                MenuNavigator.NavigatingMenu += navigate;
+                s.Run(() =>
+                {
+                    var calls = new AlarmCallViewModel();
+                    var lifts = new LiftsViewModel();
+                    var users = new UsersViewModel();
+                    calls.ShowLift(calls.Calls.Single());
+                    calls.ShowUser(calls.Calls.Single());
+                    Assert.Equal(new[] { MenuType.Call, MenuType.User }, menu);
+                    Assert.Same(s.L2, ((Lift)lifts.SelectedItem).Entity);
+                    Assert.Same(admin, users.SelectedItem);
+                    calls.Dispose();
+                    lifts.Dispose();
+                    users.Dispose();
+                });
+                MenuNavigator.NavigatingMenu -= navigate;
             }
         }
     }

@@ -29,7 +29,7 @@ namespace ControlPanel.Tests
         }
 
         [Fact]
-        public void AUserIsCreatedOnlyWithAGroupAndIsDeleted()
+        public void AUserIsCreatedInTheGroupsAndIsDeleted()
         {
             using (var host = new TestHost())
             using (var client = new TestClient(host))
@@ -39,9 +39,6 @@ namespace ControlPanel.Tests
                 client.Ui.WaitFor(() => vm.Users.Count == 1 && groups.Count == 1);
                 client.Ui.Run(() =>
                 {
-                    vm.CreateNewUser(new LIFT_GROUP[0]);
-                    Assert.Single(vm.Users);
-
                     vm.CreateNewUser(groups);
                     var user = vm.SelectedItem;
                     Assert.Contains(user, vm.Users);

@@ -39,7 +39,6 @@ namespace ServerViewLib.Configuration.CallServer
       // The page creates and owns this view model, and Dispose releases it.
       DataContext = csvm = new CallServerViewModel();
       csvm.PropertyChanged += new PropertyChangedEventHandler(csvm_PropertyChanged);
-      SetVisibility(csvm.LocalPort != 0);
     }
 
     void csvm_PropertyChanged(object sender, PropertyChangedEventArgs e)
