@@ -140,9 +140,13 @@ namespace AppLib
             _protocol.Close();
         }
 
+        /// <summary>
+        /// Ends the session from this side; it is disconnected by the time this returns.
+        /// </summary>
         public void Disconnect()
         {
             _protocol.Close();
+            OnDisconnected(false);
         }
 
         public string FormatHostString()

@@ -19,8 +19,9 @@ namespace ControlPanel.Tests
 
                 var byUser = 0;
                 client.Main.DisconnectedByUser += () => byUser++;
-                client.Main.Disconnect();
-                client.Ui.WaitFor(() => byUser == 1 && !client.Main.IsConnected);
+                // Disconnected in the turn Disconnect returns, so Exit after logout doesn't ask again.
+                Assert.False(client.Ui.Run(() => { client.Main.Disconnect(); return client.Main.IsConnected; }));
+                Assert.Equal(1, byUser);
 
                 // A wrong password stops at the login with the host's text, which the main window
                 // shows as a plain authorisation error.
