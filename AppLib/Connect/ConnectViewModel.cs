@@ -4,7 +4,8 @@ namespace AppLib.Connect
 {
     /// <summary>
     /// The connect screen: the host, port and user of the last connection, the password, and
-    /// connecting (or interrupting it) through LnMain. The password is forgotten once logged in.
+    /// connecting (or interrupting it) through LnMain. The password is forgotten once logged in,
+    /// when the main window leaves the screen.
     /// </summary>
     public class ConnectViewModel : ViewModelBase
     {
@@ -69,12 +70,16 @@ namespace AppLib.Connect
 
         public void SetEvents()
         {
-            _lnMain.ConnectingCompleted += LnMain_ConnectingCompleted;
         }
 
+        /// <summary>
+        /// The screen is left once logged in: the password is forgotten, in the view too, which
+        /// still listens.
+        /// </summary>
         public void DisposeEvents()
         {
-            _lnMain.ConnectingCompleted -= LnMain_ConnectingCompleted;
+            _password = null;
+            PasswordChanged?.Invoke(string.Empty);
         }
 
         /// <summary>
@@ -90,14 +95,6 @@ namespace AppLib.Connect
         /// </summary>
         public void SetUsbPassword(string password)
         {
-        }
-
-        private void LnMain_ConnectingCompleted(LnMain.MainState state, string error)
-        {
-            if (state != LnMain.MainState.Ready)
-                return;
-            _password = null;
-            PasswordChanged?.Invoke(string.Empty);
         }
     }
 }

@@ -37,7 +37,7 @@ namespace ControlPanel.Tests
                 {
                     var model = Screen();
                     Assert.Equal(7008, model.Port);
-                    var passwordShown = "";
+                    string passwordShown = null;
                     model.PasswordChanged += password => passwordShown = password;
                     model.SetEvents();
                     main.ConnectingCompleted += (state, error) => { if (state == LnMain.MainState.Ready) ready.Set(); };
@@ -48,7 +48,9 @@ namespace ControlPanel.Tests
                     model.SetPassword("admin");
                     model.ConnectCmd.Execute(null);
                     Assert.True(ready.Wait(15000), "logging in did not reach Ready");
-                    // Logged in, the screen forgets the password and clears it in the view.
+                    // Logged in, the main window leaves the screen, which forgets the password and
+                    // clears it in the view.
+                    model.DisposeEvents();
                     Assert.Equal(string.Empty, passwordShown);
                     main.Disconnect();
                     tcpRepository.SaveToFile();
