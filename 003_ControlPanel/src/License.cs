@@ -1,6 +1,8 @@
 using System;
+using System.Collections;
 using System.Collections.ObjectModel;
 using System.Collections.Specialized;
+using System.ComponentModel;
 using System.Linq;
 using serverModelLib.Model;
 using ServerViewModelLib;
@@ -10,7 +12,8 @@ namespace ControlPanel
     /// <summary>
     /// The server's licence: the users and intercoms its LICENSE row grants against those in use.
     /// A group type licence (the PARAM row the licence type page keeps) grants them per lift group
-    /// (LIFT_GROUP.license_users/_intercoms).
+    /// (LIFT_GROUP.license_users/_intercoms), never more than the LICENSE row grants. It changes
+    /// with those rows and their values.
     /// </summary>
     public class License : IDisposable
     {
@@ -33,6 +36,8 @@ namespace ControlPanel
             _params = manager.GetRepository<PARAM>().Items;
             foreach (var collection in Collections)
                 collection.CollectionChanged += Changed;
+            Watch(_licenses, true);
+            Watch(_params, true);
         }
 
         /// <summary>
@@ -45,12 +50,12 @@ namespace ControlPanel
 
         public static int Users
         {
-            get { return Instance.IsGroupTypeLicense ? Instance._groups.Sum(g => g.license_users) : Instance.Row?.users ?? 0; }
+            get { return Instance.IsGroupTypeLicense ? Math.Min(Instance._groups.Sum(g => g.license_users), Instance.Row?.users ?? 0) : Instance.Row?.users ?? 0; }
         }
 
         public static int Intercoms
         {
-            get { return Instance.IsGroupTypeLicense ? Instance._groups.Sum(g => g.license_intercoms) : Instance.Row?.lifts ?? 0; }
+            get { return Instance.IsGroupTypeLicense ? Math.Min(Instance._groups.Sum(g => g.license_intercoms), Instance.Row?.lifts ?? 0) : Instance.Row?.lifts ?? 0; }
         }
 
         public static int UsersUsed
@@ -90,11 +95,36 @@ namespace ControlPanel
         {
             foreach (var collection in Collections)
                 collection.CollectionChanged -= Changed;
+            Watch(_licenses, false);
+            Watch(_params, false);
             if (_instance == this)
                 _instance = null;
         }
 
         private void Changed(object sender, NotifyCollectionChangedEventArgs e)
+        {
+            if (sender == _licenses || sender == _params)
+            {
+                Watch(e.OldItems, false);
+                Watch(e.NewItems, true);
+            }
+            LicenseChanged?.Invoke();
+        }
+
+        /// <summary>
+        /// Follows (or stops following) the values of these LICENSE and PARAM rows.
+        /// </summary>
+        private void Watch(IList rows, bool on)
+        {
+            foreach (INotifyPropertyChanged row in rows ?? new object[0])
+            {
+                row.PropertyChanged -= RowChanged;
+                if (on)
+                    row.PropertyChanged += RowChanged;
+            }
+        }
+
+        private void RowChanged(object sender, PropertyChangedEventArgs e)
         {
             LicenseChanged?.Invoke();
         }

@@ -1,8 +1,9 @@
 // Stand-in for the lift-alarm server and the central units behind it. It speaks the client's own
 // line protocol (pclibCS.Protocol.DpProtocol), keeps the tables in memory, loaded from
 // data/seed.json, stages every edit until db.save and drops them on db.undo, and pushes row events
-// to every client that opened the database. Its one rule of its own: a USER's username must be
-// unique; a duplicate is kept but reported as an error on that column. It serves the file
+// to every client that opened the database. Its rules of its own: a USER's username must be
+// unique, a duplicate is kept but reported as an error on that column; clients don't write the
+// licence (LICENSE, LIFT_GROUP.license_*). It serves the file
 // transactions from data/files (its own files) and data/units/<id> (those of the central unit a
 // request targets). With UnitFolder set it stands in for a central unit itself instead: it names
 // itself CENTRAL_UNIT, serves that folder's files, logs in by the unit's password and restarts.
@@ -152,6 +153,12 @@ namespace LnHost
                 return Error("Not logged in");
 
             var table = (string)request["table"];
+            // The licence is the server's own: clients write neither its LICENSE row nor the lift
+            // groups' licence columns.
+            if (table == "LICENSE" && op != "db.read"
+                || table == "LIFT_GROUP" && (((string)request["column"])?.StartsWith("license_") == true
+                    || (int?)request["row"]?["license_users"] > 0 || (int?)request["row"]?["license_intercoms"] > 0))
+                return Error("The licence is not written by clients");
             switch (op)
             {
                 case "db.open":

@@ -1,4 +1,3 @@
-using System.Linq;
 using serverModelLib.Model;
 using ServerViewModelLib;
 using Xunit;
@@ -7,16 +6,8 @@ namespace ControlPanel.Tests
 {
     public class ProgramTests
     {
-        /// <summary>
-        /// The main window's warning test: min(intercoms free, users free) below zero.
-        /// </summary>
-        private static int MinFreeLicenseCount()
-        {
-            return System.Math.Min(License.Intercoms - License.IntercomsUsed, License.Users - License.UsersUsed);
-        }
-
         [Fact]
-        public void TheLicenceIsExceededUntilTheGroupsGrantTheUsers()
+        public void TheLicenceStaysExceededWhateverTheGroupsClaim()
         {
             using (var host = new TestHost())
             using (var client = new TestClient(host))
@@ -24,29 +15,34 @@ namespace ControlPanel.Tests
                 var license = client.Ui.Run(() => License.Instance);
                 var changed = 0;
                 license.LicenseChanged += () => changed++;
-                client.Ui.WaitFor(() => License.UsersUsed == 1 && changed > 0);
+                var groups = client.Ui.Run(() => EntityManagerProxy.Manager.GetRepository<LIFT_GROUP>().Items);
+                client.Ui.WaitFor(() => License.UsersUsed == 1 && groups.Count == 1 && changed > 0);
                 client.Ui.Run(() =>
                 {
                     Assert.False(license.IsGroupTypeLicense);
-                    Assert.Equal(0, License.Users);
-                    Assert.True(MinFreeLicenseCount() < 0);
+                    Assert.True(License.Users < License.UsersUsed);
                     Assert.Equal(0, license.TemporaryHoursToExpire);
                 });
 
-                var groups = client.Ui.Run(() => EntityManagerProxy.Manager.GetRepository<LIFT_GROUP>().Items);
-                client.Ui.WaitFor(() => groups.Count == 1);
+                // A client claims 100 of both for the group: the LICENSE row still grants none.
+                var type = client.Ui.Run(() => new ConfigManagerViewModel());
                 client.Ui.Run(() =>
                 {
-                    new ConfigManagerViewModel().IsGroupType = true;
-                    groups[0].license_users = 1;
+                    groups[0].license_users = 100;
+                    groups[0].license_intercoms = 100;
+                    type.IsGroupType = true;
                 });
                 client.Ui.WaitFor(() => license.IsGroupTypeLicense);
                 client.Ui.Run(() =>
                 {
-                    Assert.Equal(1, License.Users);
-                    Assert.Equal(0, MinFreeLicenseCount());
-                    license.Dispose();
-                    Assert.NotSame(license, License.Instance);
+                    Assert.True(License.Users < License.UsersUsed);
+                    Assert.Equal(0, License.Intercoms);
+
+                    // Back to common: an update of the PARAM row, which the licence follows.
+                    changed = 0;
+                    type.IsCommonType = true;
+                    Assert.False(license.IsGroupTypeLicense);
+                    Assert.True(changed > 0);
                 });
             }
         }
