@@ -118,7 +118,7 @@ public class MainMenuViewModel : System.ComponentModel.INotifyPropertyChanged
 
                 if (SelectedMenuItem != null)
                 {
-                    NewMenuItem item = SelectedMenuItem.Items.FirstOrDefault(x => x.Page is MapsManagerView);
+                    NewMenuItem item = SelectedMenuItem.Items.FirstOrDefault(x => x.Page is StorageManagerView);
                     if(item != null)
                     {
                         SelectedSubMenuItem = item;

@@ -209,7 +209,6 @@ namespace ControlPanel
                                 || (type == typeof(ServerViewLib.Configuration.CallServer.CallServerView) && !(LoggedUser.User.IsAdmin || LoggedUser.User.Rights.CheckingCallsSettings))
                                 || (type == typeof(AlarmCallView) && !(LoggedUser.User.IsAdmin || LoggedUser.User.Rights.LogsAlarmCalls))
                                 || (type == typeof(CheckingCallView) && !(LoggedUser.User.IsAdmin || LoggedUser.User.Rights.LogsCheckingCalls))
-                                || (type == typeof(OutgoingCallView) && !(LoggedUser.User.IsAdmin || LoggedUser.User.Rights.LogsOutgoingCalls))
                                 || (type == typeof(ErrorCallsView) && !(LoggedUser.User.IsAdmin || LoggedUser.User.Rights.LogsErrorCalls)))
                                 continue;
                             var w = new PinView()
