@@ -369,6 +369,8 @@ namespace serverModelLib
                 _collections[row.GetRow().GetType()] = collection;
             }
             ((IModelCollectionBase)collection).AddItem(row);
+            // Registers the new entity's relations as a created row's, so later link rows reach it.
+            Fetch(row, row.EagerFields, false);
             return true;
         }
 

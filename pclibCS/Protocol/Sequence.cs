@@ -178,7 +178,8 @@ namespace pclibCS.Protocol
 
     /// <summary>
     /// A sequence that runs again periodMs after each run ended, calling back after every run,
-    /// until Cancel (which its own callback may call). It is busy from Start to Cancel.
+    /// until Cancel (which its own callback may call) or a failed run. It is busy from Start to
+    /// its end.
     /// </summary>
     public class PeriodicSequence : Sequence
     {
@@ -207,6 +208,8 @@ namespace pclibCS.Protocol
             if (_cancelled)
                 return;
             Done();
+            if (!Success)
+                Cancel();
             if (_cancelled)
                 return;
             _timer?.Dispose();

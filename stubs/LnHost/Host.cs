@@ -30,6 +30,10 @@ namespace LnHost
         private readonly TcpListener _listener;
         private readonly List<Session> _sessions = new List<Session>();
         private readonly Dictionary<(string, uint, string), string> _errors = new Dictionary<(string, uint, string), string>();
+        /// <summary>
+        /// The last id given in each table: an id is not given twice, even after its row is deleted.
+        /// </summary>
+        private readonly Dictionary<string, uint> _lastIds = new Dictionary<string, uint>();
         private SortedDictionary<string, SortedDictionary<uint, GenTableBase>> _tables;
         private string _committed;
         private bool _restart;
@@ -163,7 +167,7 @@ namespace LnHost
                     return new JsonObject { ["rows"] = new JsonArray(rows.Select(r => ModelMapper.ToNode(r)).ToArray()) };
                 case "db.create":
                     var row = (GenTableBase)request["row"].Deserialize(ModelMapper.RowType(table), DpProtocol.JsonOptions);
-                    row.id = Rows(table).Select(r => r.id).DefaultIfEmpty().Max() + 1;
+                    row.id = _lastIds[table] = Math.Max(_lastIds.GetValueOrDefault(table), Rows(table).Select(r => r.id).DefaultIfEmpty().Max()) + 1;
                     Table(table)[row.id] = row;
                     Push(RowEvent("db.created", table, row), session);
                     Check(table, row);

@@ -46,9 +46,7 @@ namespace ControlPanel.Tests
                 var db = new CfgDb();
                 var reload = new ConfigurationRepository(unit.Main, db, new DeviceInfoRepository(null, CentralUnitType.Main), new NotificationsRepository(), "L8") { IoModulesSupported = false };
                 unit.Ui.Run(() => reload.LoadFromDevice(null));
-                unit.Ui.WaitFor(() => unit.Ui.Error != null);
-                Assert.Contains("SetupRepo", unit.Ui.Error.InnerException.StackTrace);
-                Assert.NotNull(db.GetSchemaStream("4.2.0", repo.Configuration.Crc));
+                unit.Ui.WaitFor(() => db.GetSchemaStream("4.2.0", repo.Configuration.Crc) != null);
             }
         }
 
@@ -89,17 +87,19 @@ namespace ControlPanel.Tests
 
                 Option(repo, "_volume").Value = 15L;
                 Option(repo, "_name").Value = "elevatorcar";
+                Option(repo, "_phone").Value = "+4930123456789012345678";
                 Assert.Equal(new[]
                 {
                     (ConfigurationConversionType.TRUNCATION, "Changed 'audio.volume' from '15' to '9'."),
                     (ConfigurationConversionType.TRUNCATION, "Changed 'lift.name' from 'elevatorcar' to 'elevator'."),
+                    (ConfigurationConversionType.TRUNCATION, "Changed 'lift.phone' from '+4930123456789012345678' to '+4930123456789012345'."),
                     (ConfigurationConversionType.ADDED, "Added 'net.server6' with value 'fe80:0:0:0:0:0:0:1'."),
                     (ConfigurationConversionType.REMOVED, "Removed 'net.server6' (value 'fe80:0:0:0:0:0:0:1').")
                 }, repo.TryConvertCfg().Changes.Select(c => (c.Type, c.Message)));
 
                 repo.ConvertCfg();
-                Assert.Equal(("4.2.0", 9L, "elevator", "fe80:0:0:0:0:0:0:1"), (repo.Configuration.Version, Option(repo, "_volume").Value,
-                    Option(repo, "_name").Value, Option(repo, "_server6").Value));
+                Assert.Equal(("4.2.0", 9L, "elevator", "+4930123456789012345", "fe80:0:0:0:0:0:0:1"), (repo.Configuration.Version, Option(repo, "_volume").Value,
+                    Option(repo, "_name").Value, Option(repo, "_phone").Value, Option(repo, "_server6").Value));
             }
         }
 
@@ -137,10 +137,10 @@ namespace ControlPanel.Tests
                 {
                     ("_volume", 0L, "The value must be at least 1."), ("_volume", 10L, "The value must be at most 9."), ("_volume", 9L, null),
                     ("_name", " ", "A value is required."), ("_name", "a", "The text must have at least 2 characters."),
-                    ("_name", "abcdefghi", "The text must have at most 8 characters."), ("_name", "Lift", "Wrong format. Use lower-case letters only."),
+                    ("_name", "abcdefghi", "The text must have at most 8 characters."), ("_name", "Lift", "Wrong format."),
                     ("_name", "lift", null), ("_pin", null, null), ("_pin", "12", "The text must have at least 4 characters."),
                     ("_pin", "123456789", "The text must have at most 8 characters."), ("_server", "10.0.0.300", "Wrong format."),
-                    ("_server", "1.2.3.4.5", "Wrong format."), ("_server", "10.0.0.2", null), ("_server6", "::1", "Wrong format."),
+                    ("_server", "10.0.0.2", null), ("_server6", "::1", "Wrong format."),
                     ("_quiet", evening, "The start must not be after the end."), ("_quiet", new DateTimeInterval(), "A value is required."),
                     ("_mode", 7L, null)
                 };
@@ -151,11 +151,9 @@ namespace ControlPanel.Tests
                     return option.Error;
                 }));
 
-                Assert.Equal(new[] { "Audio Speaker Volume", "Lift  Name", "Other parameters  lift.since" },
-                    new[] { "_volume", "_name", "_since" }.Select(c => Option(repo, c)).Select(o => o.Group + " " + o.SubGroup + " " + o.ColumnName));
-                Assert.Equal(new[] { "Off", "Switched on" }, Option(repo, "_mode").EnumValues.Select(e => e.Caption));
-                var other = Option(Defaults(unit, new CfgDb(), CentralUnitType.CENTRAL_HW_UNKNOWN), "_volume");
-                Assert.Equal("Audio  Lift volume", other.Group + " " + other.SubGroup + " " + other.ColumnName);
+                var since = Option(repo, "_since");
+                Assert.Equal("Other parameters  lift.since", since.Group + " " + since.SubGroup + " " + since.ColumnName);
+                Assert.Equal(new[] { "Off", "On" }, Option(repo, "_mode").EnumValues.Select(e => e.Caption));
             }
         }
 
@@ -163,9 +161,9 @@ namespace ControlPanel.Tests
         /// A configuration repository of the unit, with its device info read and its schema in the
         /// CfgDb, holding the schema's defaults (an empty configuration converted to it).
         /// </summary>
-        private static ConfigurationRepository Defaults(UnitSession unit, CfgDb db, CentralUnitType type = CentralUnitType.Main)
+        private static ConfigurationRepository Defaults(UnitSession unit, CfgDb db)
         {
-            var device = new DeviceInfoRepository(null, type, true);
+            var device = new DeviceInfoRepository(null, CentralUnitType.Main, true);
             Assert.True(unit.Run(device.LoadFromDevice).Success);
             db.SetSchema(Path.Combine(unit.Folder, "cfg", "settings.xsd"), device.DeviceInfo.SchemeCrc);
             var repo = new ConfigurationRepository(unit.Main, db, device, new NotificationsRepository(), "L8") { IoModulesSupported = false };

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
-using System.Threading;
 using CentralModelLib.Model;
 using CentralModelLib.Repository;
 using NAudio.Wave;
@@ -50,10 +49,12 @@ namespace ControlPanel.Tests
                 }
 
                 // The connection drops while the lock is awaited: one failure, and the waiting ends.
+                var busy = true;
+                unit.Main.IsBusyChanged += b => busy = b;
                 unit.Ui.Run(() => helper.LoadFromDevice(file, results.Add));
                 unit.Ui.WaitFor(() => File.ReadAllBytes(lockFile).Length == 2);
                 unit.Main.Disconnect();
-                Thread.Sleep(2500);
+                unit.Ui.WaitFor(() => results.Count == 3 && !busy);
                 Assert.Equal(new[] { true, true, false }, unit.Ui.Run(() => results.ToArray()));
                 File.Delete(file);
             }

@@ -70,6 +70,42 @@ namespace ControlPanel.Tests
         }
 
         [Fact]
+        public void LinkRowsReachTheRowsAClientCreatedItself()
+        {
+            using (var host = new TestHost())
+            using (var client = new TestClient(host))
+            using (var other = new TestClient(host))
+            {
+                var (user, lift) = client.Ui.Run(() =>
+                {
+                    var u = client.Model.GetRepository<USER>().New();
+                    var l = client.Model.GetRepository<LIFT>().New();
+                    client.Model.GetRepository<USER>().Save(u);
+                    client.Model.GetRepository<LIFT>().Save(l);
+                    return (u, l);
+                });
+                var otherUsers = other.Ui.Run(() => other.Model.GetRepository<USER>().Items);
+                var otherLifts = other.Ui.Run(() => other.Model.GetRepository<LIFT>().Items);
+                other.Ui.WaitFor(() => otherUsers.Count == 2 && otherLifts.Count == 1);
+                other.Ui.Run(() => otherLifts[0].users.Add(otherUsers.Single(u => u.Id == user.Id)));
+                client.Ui.WaitFor(() => user.lifts.Contains(lift) && lift.users.Contains(user));
+            }
+        }
+
+        [Fact]
+        public void ADeletedRowsIdIsNotGivenToANewRow()
+        {
+            using (var host = new TestHost())
+            using (var client = new TestClient(host))
+            {
+                var repo = client.Model.GetRepository<LIFT>();
+                var deleted = client.Ui.Run(() => { var l = repo.New(); repo.Save(l); repo.Delete(l); return l.Id; });
+                var created = client.Ui.Run(() => { var l = repo.New(); repo.Save(l); return l.Id; });
+                Assert.NotEqual(deleted, created);
+            }
+        }
+
+        [Fact]
         public void ARefusedValueComesBackAsTheEntitysError()
         {
             using (var host = new TestHost())

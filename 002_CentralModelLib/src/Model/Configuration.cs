@@ -165,6 +165,7 @@ namespace CentralModelLib.Model
                     break;
                 case SettingsType.StringType:
                 case SettingsType.MaskedStringType:
+                case SettingsType.TelephoneNrType:
                     {
                         if (Value != null)
                         {

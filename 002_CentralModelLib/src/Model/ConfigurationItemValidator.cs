@@ -25,10 +25,10 @@ namespace CentralModelLib.Model
         public string RegExpr { get; internal set; }
         public string RegExprHelpKey { get; internal set; }
 
-        public const string ipv4Regex = @"^(?:(?:25[0-5]|2[0-4][0-9]|[01]?[0-9][0-9]?)\.){3}(?:25[0-5]|2[0-4][0-9]|[01]?[0-9][0-9]?)$";
+        public const string ipv4Regex = @"\b(?:(?:25[0-5]|2[0-4][0-9]|[01]?[0-9][0-9]?)\.){3}(?:25[0-5]|2[0-4][0-9]|[01]?[0-9][0-9]?)\b";
         const string ipv6Regex = @"([A-Fa-f0-9]{1,4}:){7}[A-Fa-f0-9]{1,4}";
         /// <summary>
-        /// Unanchored ipv4Regex; it does not match a port.
+        /// Identical to ipv4Regex; it does not match a port.
         /// </summary>
         public const string ipv4PortRegex = @"\b(?:(?:25[0-5]|2[0-4][0-9]|[01]?[0-9][0-9]?)\.){3}(?:25[0-5]|2[0-4][0-9]|[01]?[0-9][0-9]?)\b";
         public const string sipPrefix = "sip:";

@@ -118,7 +118,6 @@ namespace CentralModelLib.Repository
         {                     
             if (!coll.Success)
             {
-                _waitForLockSeq.Cancel();
                 Done(false);
                 return;
             }
@@ -152,7 +151,6 @@ namespace CentralModelLib.Repository
             }
             catch
             {
-                _waitForLockSeq.Cancel();
                 Done(false);
                 return;
             }

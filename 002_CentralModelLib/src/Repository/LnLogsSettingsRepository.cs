@@ -66,6 +66,7 @@ namespace CentralModelLib.Repository
 
         private void SetDefaults()
         {
+            _LogsSettings = new LnLogsSettings();
             FillLevelIds();
         }
 
