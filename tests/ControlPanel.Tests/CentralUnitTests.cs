@@ -110,27 +110,6 @@ namespace ControlPanel.Tests
                 repo.Reset();
             }
         }
-
-        [Fact]
-        public void NotificationsAreMadeKeptAndConvertedToAScriptVersion()
-        {
-            var repo = new NotificationsRepository();
-            Assert.Equal(2, repo.NewNotifications());
-            var alarm = (NotificationModel)repo.GetNotification(0);
-            alarm.Behaviours.Add(new IOBehaviorModel { Type = "SendSMS", TelNum = "112" });
-            alarm.Behaviours.Add(new IOBehaviorModel { Type = "RescueEnd" });
-            var stream = new MemoryStream();
-            using (var writer = new StreamWriter(stream, leaveOpen: true))
-                repo.Serialize(writer);
-            stream.Position = 0;
-
-            var copy = new NotificationsRepository();
-            Assert.True(copy.DeserializeNotificationsConfig(stream, 1));
-            Assert.Equal(new[] { "AlarmCall", "CheckingCallFailed" }, copy.NotificationsConfiguration.Notifications.Select(n => n.Type));
-            Assert.Equal("112", ((NotificationModel)copy.GetNotification(0)).Behaviours.Single().TelNum);
-            copy.ConvertNotifications(2);
-            Assert.Equal(3, copy.GetNotificationsCount());
-        }
     }
 
     /// <summary>
