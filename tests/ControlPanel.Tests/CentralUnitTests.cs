@@ -110,6 +110,22 @@ namespace ControlPanel.Tests
                 repo.Reset();
             }
         }
+
+        [Fact]
+        public void NotificationsAreMadeAndKept()
+        {
+            var repo = new NotificationsRepository();
+            repo.NewNotifications();
+            ((NotificationModel)repo.GetNotification(0)).Behaviours.Add(new IOBehaviorModel { Type = "SendSMS", TelNum = "112" });
+            var stream = new MemoryStream();
+            using (var writer = new StreamWriter(stream, leaveOpen: true))
+                repo.Serialize(writer);
+            stream.Position = 0;
+
+            var copy = new NotificationsRepository();
+            Assert.True(copy.DeserializeNotificationsConfig(stream, 1));
+            Assert.Equal("112", ((NotificationModel)copy.GetNotification(0)).Behaviours.Single().TelNum);
+        }
     }
 
     /// <summary>
