@@ -2,7 +2,7 @@
 // lower-case hex. IsValidSignedFile always answers false: there is no key, so no licence file
 // passes. The logs are in this stand-in's own plain text format, not the native one: a log file
 // holds one message a line, "yyyy-MM-dd HH:mm:ss.fff<TAB>level<TAB>group id<TAB>text" (level 0 is
-// Major ... 4 Detail), and the messages file names the log groups, one a line from group 0 on.
+// Major ... 4 Detail), and the messages file (ln_log_messages.ini, shipped) names the log groups, one a line from group 0 on.
 using System;
 using System.Globalization;
 using System.IO;
