@@ -22,15 +22,10 @@ namespace System.Windows.Interactivity
 
         internal void Detach()
         {
-            OnDetaching();
             AssociatedObject = null;
         }
 
         protected virtual void OnAttached()
-        {
-        }
-
-        protected virtual void OnDetaching()
         {
         }
 

@@ -5,7 +5,6 @@ using System.Globalization;
 using System.Resources;
 using System.Windows;
 using System.Windows.Controls;
-using System.Windows.Data;
 using System.Windows.Input;
 using System.Windows.Markup;
 using System.Windows.Media;
@@ -41,47 +40,9 @@ namespace Telerik.Windows.Controls
     public class RadProgressBar : ProgressBar { }
 
     /// <summary>
-    /// Shows its content and, while IsBusy, BusyContent over it on a cover that takes the mouse input.
+    /// Shows its content; the program shows its busy state in AppLib's IsBusyWindow.
     /// </summary>
-    public class RadBusyIndicator : ContentControl
-    {
-        public static readonly DependencyProperty IsBusyProperty =
-            DependencyProperty.Register(nameof(IsBusy), typeof(bool), typeof(RadBusyIndicator));
-        public static readonly DependencyProperty BusyContentProperty =
-            DependencyProperty.Register(nameof(BusyContent), typeof(object), typeof(RadBusyIndicator));
-
-        static RadBusyIndicator()
-        {
-            var busy = new FrameworkElementFactory(typeof(ContentPresenter));
-            busy.SetValue(ContentPresenter.ContentSourceProperty, nameof(BusyContent));
-            var cover = new FrameworkElementFactory(typeof(Border));
-            cover.SetValue(Border.BackgroundProperty, Brushes.Transparent);
-            cover.SetBinding(VisibilityProperty, new Binding(nameof(IsBusy))
-            {
-                RelativeSource = RelativeSource.TemplatedParent,
-                Converter = new BooleanToVisibilityConverter()
-            });
-            cover.AppendChild(busy);
-            var root = new FrameworkElementFactory(typeof(Grid));
-            root.AppendChild(new FrameworkElementFactory(typeof(ContentPresenter)));
-            root.AppendChild(cover);
-            DefaultStyleKeyProperty.OverrideMetadata(typeof(RadBusyIndicator), new FrameworkPropertyMetadata(typeof(RadBusyIndicator)));
-            TemplateProperty.OverrideMetadata(typeof(RadBusyIndicator),
-                new FrameworkPropertyMetadata(new ControlTemplate(typeof(RadBusyIndicator)) { VisualTree = root }));
-        }
-
-        public bool IsBusy
-        {
-            get { return (bool)GetValue(IsBusyProperty); }
-            set { SetValue(IsBusyProperty, value); }
-        }
-
-        public object BusyContent
-        {
-            get { return GetValue(BusyContentProperty); }
-            set { SetValue(BusyContentProperty, value); }
-        }
-    }
+    public class RadBusyIndicator : ContentControl { }
 
     /// <summary>
     /// A text box for a number. It shows Value with NumberFormatInfo ("N0" if IsInteger, else "N") and reads

@@ -17,8 +17,7 @@ namespace Telerik.Windows.Controls
     {
         public static readonly DependencyProperty CenterProperty = DependencyProperty.Register(
             nameof(Center), typeof(Location), typeof(RadMap), new PropertyMetadata(new Location(), OnViewChanged));
-        public static readonly DependencyProperty ZoomLevelProperty = DependencyProperty.Register(
-            nameof(ZoomLevel), typeof(double), typeof(RadMap), new PropertyMetadata(1.0, OnViewChanged));
+        internal const double ZoomLevel = 1.0;
 
         static RadMap()
         {
@@ -30,12 +29,6 @@ namespace Telerik.Windows.Controls
         {
             get { return (Location)GetValue(CenterProperty); }
             set { SetValue(CenterProperty, value); }
-        }
-
-        public double ZoomLevel
-        {
-            get { return (double)GetValue(ZoomLevelProperty); }
-            set { SetValue(ZoomLevelProperty, value); }
         }
 
         public OpenStreetMapProvider Provider { get; set; }
@@ -91,14 +84,14 @@ namespace Telerik.Windows.Controls.Map
             if (ItemsControlFromItemContainer(this) is RadMap map)
             {
                 IMapPropertyAccessor accessor = UseDefaultPropertyAccessor ? null : PropertyAccessor;
-                Point center = Project(map.Center, map.ZoomLevel);
+                Point center = Project(map.Center, RadMap.ZoomLevel);
                 foreach (object item in Items)
                 {
                     if (ItemContainerGenerator.ContainerFromItem(item) is not UIElement container)
                     {
                         continue;
                     }
-                    Point point = Project(accessor?.GetLocation(item) ?? (item is Location location ? location : Location.Empty), map.ZoomLevel);
+                    Point point = Project(accessor?.GetLocation(item) ?? (item is Location location ? location : Location.Empty), RadMap.ZoomLevel);
                     HotSpot hotSpot = accessor?.GetHotspot(item) ?? new HotSpot();
                     container.Visibility = double.IsNaN(point.X + point.Y) ? Visibility.Collapsed : Visibility.Visible;
                     Canvas.SetLeft(container, point.X - center.X + arrangeBounds.Width / 2 - hotSpot.X * container.DesiredSize.Width);

@@ -93,12 +93,11 @@ namespace Telerik.Windows.Controls
         }
     }
 
-    /// <summary>Shows SmallContent, Content or LargeContent by State; Content when the chosen one is not set.</summary>
+    /// <summary>Shows LargeContent when State is Large and it is set, else Content.</summary>
     [ContentProperty(nameof(Content))]
     public class RadFluidContentControl : Decorator
     {
         public static readonly DependencyProperty StateProperty = Register(nameof(State), typeof(FluidContentControlState), FluidContentControlState.Normal);
-        public static readonly DependencyProperty SmallContentProperty = Register(nameof(SmallContent), typeof(object), null);
         public static readonly DependencyProperty ContentProperty = Register(nameof(Content), typeof(object), null);
         public static readonly DependencyProperty LargeContentProperty = Register(nameof(LargeContent), typeof(object), null);
 
@@ -113,12 +112,6 @@ namespace Telerik.Windows.Controls
         {
             get { return (FluidContentControlState)GetValue(StateProperty); }
             set { SetValue(StateProperty, value); }
-        }
-
-        public object SmallContent
-        {
-            get { return GetValue(SmallContentProperty); }
-            set { SetValue(SmallContentProperty, value); }
         }
 
         public object Content
@@ -141,9 +134,7 @@ namespace Telerik.Windows.Controls
 
         private void Show()
         {
-            object content = State == FluidContentControlState.Small ? SmallContent
-                : State == FluidContentControlState.Large ? LargeContent : null;
-            _presenter.Content = content ?? Content;
+            _presenter.Content = (State == FluidContentControlState.Large ? LargeContent : null) ?? Content;
         }
     }
 }

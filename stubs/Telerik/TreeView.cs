@@ -43,7 +43,7 @@ namespace Telerik.Windows.Controls
         /// <summary>Header template of an item in edit mode; without one the header does not change.</summary>
         public DataTemplate ItemEditTemplate { get; set; }
 
-        public string PathSeparator { get; set; } = "\\";
+        private const string PathSeparator = "\\";
 
         /// <summary>
         /// The container at a path of item texts (ToString) joined by PathSeparator, expanding the items on the
