@@ -189,7 +189,7 @@ namespace ServerViewModelLib
         private bool IsShown(LIFT lift)
         {
             return !string.IsNullOrEmpty(lift.geocode) && Filter.Matches(lift)
-                && (string.IsNullOrEmpty(Search) || (lift.name ?? "").Contains(Search, StringComparison.CurrentCultureIgnoreCase));
+                && GroupsViewModel.Matches(lift.name ?? "", Search);
         }
 
         private void LiftsChanged(object sender, NotifyCollectionChangedEventArgs e)

@@ -127,7 +127,7 @@ namespace ServerViewModelLib
 
         public bool CanDelete()
         {
-            return SelectedLifts().Any() && (LoggedUser.User.IsAdmin || LoggedUser.User.Rights.LiftManagementDeleteLift);
+            return (LoggedUser.User.IsAdmin || LoggedUser.User.Rights.LiftManagementDeleteLift) && SelectedLifts().Any();
         }
 
         /// <summary>

@@ -186,7 +186,7 @@ namespace ServerViewModelLib
         {
             var role = fields.Length == 7 && fields[6] != "" ? EntityManagerProxy.Manager.GetRepository<ROLE>().Items.FirstOrDefault(r => r.name == fields[6]) : DefaultRole();
             if (fields.Length != 7 || fields[0] == "" || role == null)
-                return "ImportResult_WrongFormat";
+                return ImportReportViewModel.WrongFormat;
             if (_repository.Items.Any(u => u.username == fields[0]))
                 return "ImportResult_UserNameUsed";
             var user = _repository.New();
@@ -196,7 +196,7 @@ namespace ServerViewModelLib
             user.surname = fields[3];
             user.email = fields[4];
             user.tel_num = fields[5];
-            return Save(user, role, groups) ? "ImportResult_Imported" : "ImportResult_WrongFormat";
+            return Save(user, role, groups) ? ImportReportViewModel.Imported : ImportReportViewModel.WrongFormat;
         }
 
         private bool Save(USER user, ROLE role, List<LIFT_GROUP> groups)
