@@ -14,17 +14,12 @@ namespace ControlPanel
         }
 
         /// <summary>
-        /// The main window takes the shortcuts of the page shown; with none shown (a root change,
-        /// logout) the last page's shortcuts go, as the window keeps them for a null item.
+        /// The main window takes the shortcuts of the page shown.
         /// </summary>
         private void SubMenu_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
             if (Application.Current.MainWindow is MainWindowView window)
-            {
-                if (subMenu.SelectedItem == null)
-                    window.InputBindings.Clear();
                 window.ContentContext = subMenu.SelectedItem;
-            }
         }
     }
 }

@@ -258,14 +258,13 @@ namespace ControlPanel
     {
 
       NewMenuItem menuItem = item as NewMenuItem;
-      // A null item leaves the previous page's shortcuts in place.
+      // The old bindings are cleared first so shortcuts from the previous page cannot fire against
+      // the new one, nor against no page.
+      this.InputBindings.Clear();
       if (item == null)
       {
         return;
       }
-      // The old bindings are cleared first so shortcuts from the previous page cannot fire against
-      // the new one.
-      this.InputBindings.Clear();
       // A page only gets a shortcut for an interface it implements, using the key and modifiers
       // the page itself supplies.
       if ((menuItem.Page as ICreate) != null)
