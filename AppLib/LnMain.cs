@@ -277,11 +277,12 @@ namespace AppLib
             _dbDirty = false;
             if (!IsConnected)
                 return;
-            IsConnected = false;
+            // The handlers still see the session connected, so they can store what belongs to it.
             if (byHost)
                 DisconnectedByHost?.Invoke();
             else
                 DisconnectedByUser?.Invoke();
+            IsConnected = false;
         }
 
         private void OnEvent(JsonObject message)

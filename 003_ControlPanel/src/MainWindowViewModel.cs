@@ -766,9 +766,8 @@ namespace ControlPanel
                 _lnMain.ForcedLogout = false;
             }
 
-            // The pinned windows are saved while they are still open; Dispose then stops the
-            // license timer, disconnects and resets the model before the connect screen is shown.
-            SaveLayout();
+            // Dispose stops the license timer, disconnects and resets the model before the connect
+            // screen is shown.
             Dispose();
             SetState(MainWindowState.Connect);
         }

@@ -18,9 +18,16 @@ namespace ControlPanel.Tests
                 Assert.True(client.Main.IsConnected);
 
                 var byUser = 0;
-                client.Main.DisconnectedByUser += () => byUser++;
-                // Disconnected in the turn Disconnect returns, so Exit after logout doesn't ask again.
+                var connectedInHandler = false;
+                client.Main.DisconnectedByUser += () => { byUser++; connectedInHandler = client.Main.IsConnected; };
+                var protocolEnded = false;
+                client.Protocol.Disconnected += _ => protocolEnded = true;
+                // The handler still sees the session, so the main window saves the layout there;
+                // disconnected in the turn Disconnect returns, so Exit after logout doesn't ask again.
                 Assert.False(client.Ui.Run(() => { client.Main.Disconnect(); return client.Main.IsConnected; }));
+                Assert.True(connectedInHandler);
+                // The connection's own end, which comes later, raises nothing more.
+                client.Ui.WaitFor(() => protocolEnded);
                 Assert.Equal(1, byUser);
 
                 // A wrong password stops at the login with the host's text, which the main window
@@ -51,9 +58,12 @@ namespace ControlPanel.Tests
             using (var client = new TestClient(host))
             {
                 var byHost = 0;
-                client.Main.DisconnectedByHost += () => byHost++;
+                var connectedInHandler = false;
+                client.Main.DisconnectedByHost += () => { byHost++; connectedInHandler = client.Main.IsConnected; };
                 host.Dispose();
-                client.Ui.WaitFor(() => byHost == 1 && !client.Main.IsConnected);
+                client.Ui.WaitFor(() => !client.Main.IsConnected);
+                Assert.True(connectedInHandler);
+                Assert.Equal(1, byHost);
             }
         }
     }
