@@ -142,7 +142,8 @@ namespace ControlPanel.Tests
                     ("_pin", "123456789", "The text must have at most 8 characters."), ("_server", "10.0.0.300", "Wrong format."),
                     ("_server", "10.0.0.2", null), ("_server6", "::1", "Wrong format."),
                     ("_quiet", evening, "The start must not be after the end."), ("_quiet", new DateTimeInterval(), "A value is required."),
-                    ("_mode", 7L, null)
+                    ("_mode", 7L, null), ("_volume", "x", "Wrong format."), ("_phone", null, null), ("_server", null, null),
+                    ("_server6", null, null), ("_quiet", null, "A value is required.")
                 };
                 Assert.Equal(checks.Select(c => c.Item3), checks.Select(c =>
                 {

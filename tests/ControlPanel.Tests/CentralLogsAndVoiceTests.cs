@@ -22,16 +22,23 @@ namespace ControlPanel.Tests
         {
             using (var unit = new UnitSession())
             {
-                WriteLogs(unit.Folder);
+                // With no log on the unit the download fails after the lock; the same helper then
+                // downloads the logs, and fails (without hanging) on an output path it can't write.
+                Directory.CreateDirectory(Path.Combine(unit.Folder, "log"));
                 var helper = new LnLogsDownloaderHelper();
-                var progress = new List<int>();
-                helper.Progress += (percent, text) => progress.Add(percent);
                 var file = Path.GetTempFileName();
                 var results = new List<bool>();
                 unit.Ui.Run(() => helper.LoadFromDevice(file, results.Add));
                 unit.Ui.WaitFor(() => results.Count == 1);
+                WriteLogs(unit.Folder);
+                unit.Ui.Run(() => helper.LoadFromDevice(Path.Combine(file, "none"), results.Add));
+                unit.Ui.WaitFor(() => results.Count == 2);
+                var progress = new List<int>();
+                helper.Progress += (percent, text) => progress.Add(percent);
+                unit.Ui.Run(() => helper.LoadFromDevice(file, results.Add));
+                unit.Ui.WaitFor(() => results.Count == 3);
                 var lockFile = Path.Combine(unit.Folder, "log", ".lock");
-                Assert.Equal((true, Line(2, "second") + Line(1, "first")), (results[0], File.ReadAllText(file)));
+                Assert.Equal((false, false, true, Line(2, "second") + Line(1, "first")), (results[0], results[1], results[2], File.ReadAllText(file)));
                 Assert.Equal(new byte[] { 0 }, File.ReadAllBytes(lockFile));
                 Assert.Equal(new[] { 50, 100 }, progress);
 
@@ -40,12 +47,12 @@ namespace ControlPanel.Tests
                 {
                     new DiagPackageRepository.FileDef("/proc/time", null), new DiagPackageRepository.FileDef("/proc/none", null)
                 }, file, results.Add));
-                unit.Ui.WaitFor(() => results.Count == 2);
+                unit.Ui.WaitFor(() => results.Count == 4);
                 using (var archive = ZipFile.OpenRead(file))
                 using (var reader = new StreamReader(archive.GetEntry("/log/ln_log.log").Open()))
                 {
                     Assert.Equal(new[] { "/proc/time", "/log/ln_log.log" }, archive.Entries.Select(e => e.FullName));
-                    Assert.Equal((true, Line(2, "second") + Line(1, "first")), (results[1], reader.ReadToEnd()));
+                    Assert.Equal((true, Line(2, "second") + Line(1, "first")), (results[3], reader.ReadToEnd()));
                 }
 
                 // The connection drops while the lock is awaited: one failure, and the waiting ends.
@@ -54,8 +61,8 @@ namespace ControlPanel.Tests
                 unit.Ui.Run(() => helper.LoadFromDevice(file, results.Add));
                 unit.Ui.WaitFor(() => File.ReadAllBytes(lockFile).Length == 2);
                 unit.Main.Disconnect();
-                unit.Ui.WaitFor(() => results.Count == 3 && !busy);
-                Assert.Equal(new[] { true, true, false }, unit.Ui.Run(() => results.ToArray()));
+                unit.Ui.WaitFor(() => results.Count == 5 && !busy);
+                Assert.Equal(new[] { false, false, true, true, false }, unit.Ui.Run(() => results.ToArray()));
                 File.Delete(file);
             }
         }
@@ -67,6 +74,7 @@ namespace ControlPanel.Tests
             {
                 WriteLogs(unit.Folder);
                 var repo = new LnLogsRepository(unit.Main) { TargetId = 1 };
+                Assert.False(repo.SaveToFile(Path.Combine(unit.Folder, "saved.log")));
                 var cleared = 0;
                 repo.LnLogRecordsCleared += (s, e) => cleared++;
                 bool? loaded = null;

@@ -101,7 +101,7 @@ namespace ControlPanel.Tests
             using (var unit = new UnitSession(false))
             {
                 var repo = new RealTimeDataRepository("1234") { Dispatcher = unit.Ui, TargetId = 1 };
-                Assert.True(unit.Run(done => repo.LoadFromDevice(done, "1234")).Success);
+                Assert.True(unit.Run(repo.LoadFromDevice).Success);
                 Assert.Equal((1, 17, ModuleType.Gsm), (repo.Data.CoreState, repo.Data.GsmSignal, repo.ModuleType));
 
                 var monitor = Path.Combine(CommonSettings.ProgramConfigCompanyAndProductAndAppPath, "monitor_1234_1");
@@ -125,6 +125,11 @@ namespace ControlPanel.Tests
             var copy = new NotificationsRepository();
             Assert.True(copy.DeserializeNotificationsConfig(stream, 1));
             Assert.Equal("112", ((NotificationModel)copy.GetNotification(0)).Behaviours.Single().TelNum);
+
+            // As many entries as version 1 defines, but one of them defined only since version 2.
+            copy.NotificationsConfiguration.Notifications[1] = new NotificationModel { Type = "PowerFailure", TypeEnumValue = 3 };
+            Assert.True(copy.ConvertNotifications(1));
+            Assert.Equal(new[] { 1, 2 }, copy.NotificationsConfiguration.Notifications.Select(n => n.TypeEnumValue));
         }
     }
 

@@ -210,7 +210,8 @@ namespace CentralModelLib.Model
             {
                 return this.Value.GetHashCode();
             }
-            return base.GetHashCode();
+            // Items with a null Value are equal, so they share one hash code.
+            return 0;
         }
 
         public string Error

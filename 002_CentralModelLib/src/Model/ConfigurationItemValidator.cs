@@ -25,10 +25,10 @@ namespace CentralModelLib.Model
         public string RegExpr { get; internal set; }
         public string RegExprHelpKey { get; internal set; }
 
-        public const string ipv4Regex = @"\b(?:(?:25[0-5]|2[0-4][0-9]|[01]?[0-9][0-9]?)\.){3}(?:25[0-5]|2[0-4][0-9]|[01]?[0-9][0-9]?)\b";
-        const string ipv6Regex = @"([A-Fa-f0-9]{1,4}:){7}[A-Fa-f0-9]{1,4}";
+        public const string ipv4Regex = @"^(?:(?:25[0-5]|2[0-4][0-9]|[01]?[0-9][0-9]?)\.){3}(?:25[0-5]|2[0-4][0-9]|[01]?[0-9][0-9]?)$";
+        const string ipv6Regex = @"^([A-Fa-f0-9]{1,4}:){7}[A-Fa-f0-9]{1,4}$";
         /// <summary>
-        /// Identical to ipv4Regex; it does not match a port.
+        /// Unanchored ipv4Regex; it does not match a port.
         /// </summary>
         public const string ipv4PortRegex = @"\b(?:(?:25[0-5]|2[0-4][0-9]|[01]?[0-9][0-9]?)\.){3}(?:25[0-5]|2[0-4][0-9]|[01]?[0-9][0-9]?)\b";
         public const string sipPrefix = "sip:";
@@ -47,14 +47,14 @@ namespace CentralModelLib.Model
             int iPort = 0;
             if (str.StartsWith(ConfigurationItemValidator.sipPrefix))
             {
-                str = str.Substring(ConfigurationItemValidator.sipPrefix.Length);
+                addr = str = str.Substring(ConfigurationItemValidator.sipPrefix.Length);
             }
             if (str.Contains(':'))
             {
                 addr = str.Split(':')[0];
-                port = str.Split(':')[1];
-                // A port that does not parse leaves iPort at 0, which the range check below
-                // rejects.
+                port = str.Substring(str.IndexOf(':') + 1);
+                // A port that does not parse (such as "80:90") leaves iPort at 0, which the range
+                // check below rejects.
                 Int32.TryParse(port, out iPort);
             }
             Match m = Regex.Match(addr, ipv4Regex);
@@ -90,8 +90,13 @@ namespace CentralModelLib.Model
                         return false;
                     }
                     // Parses the text form, so a string such as "42" is accepted as well as a
-                    // number; non-numeric text throws FormatException.
-                    long v = long.Parse(value.ToString());
+                    // number; non-numeric text is a wrong format.
+                    long v;
+                    if (!long.TryParse(value.ToString(), out v))
+                    {
+                        message = Resources.WrongFormat;
+                        return false;
+                    }
                     if (((MinVal != null) && (v < (long)MinVal)))
                     {
                         message = String.Format(Resources.TooSmall, MinVal);
@@ -107,19 +112,19 @@ namespace CentralModelLib.Model
                 case SettingsType.MaskedStringType:
                 case SettingsType.TelephoneNrType:
                     // A Required check cannot pass a null string; when not Required, a null value
-                    // with MinLength or MaxLength set throws NullReferenceException.
+                    // counts as empty for the length checks.
                     string s = (string)value;
                     if (this.Required && String.IsNullOrWhiteSpace(s))
                     {
                         message = Resources.ValueRequired;
                         return false;
                     }
-                    if (MinLength != null && s.Length < MinLength)
+                    if (MinLength != null && (s ?? "").Length < MinLength)
                     {
                         message = String.Format(Resources.TooShort, MinLength);
                         return false;
                     }
-                    if (MaxLength != null && s.Length > MaxLength)
+                    if (MaxLength != null && (s ?? "").Length > MaxLength)
                     {
                         message = String.Format(Resources.TooLong, MaxLength);
                         return false;
@@ -164,12 +169,12 @@ namespace CentralModelLib.Model
                     {
                         return true;
                     }
-                    if (MinLength != null && ps.Length < MinLength)
+                    if (MinLength != null && (ps ?? "").Length < MinLength)
                     {
                         message = String.Format(Resources.TooShort, MinLength);
                         return false;
                     }
-                    if (MaxLength != null && ps.Length > MaxLength)
+                    if (MaxLength != null && (ps ?? "").Length > MaxLength)
                     {
                         message = String.Format(Resources.TooLong, MaxLength);
                         return false;
@@ -226,16 +231,16 @@ namespace CentralModelLib.Model
                     }
                 case SettingsType.TimeIntervalType:
                     {
-                        // The value must be a DateTimeInterval; any other value makes dti null and
-                        // the property access throws.
+                        // Any value other than a DateTimeInterval makes dti null, which counts as
+                        // no value.
                         DateTimeInterval dti = value as DateTimeInterval;
-                        if (this.Required && (dti.StartValue == null || dti.EndValue == null))
+                        if (this.Required && (dti == null || dti.StartValue == null || dti.EndValue == null))
                         {
                             message = Resources.ValueRequired;
                             return false;
                         }
                         // Start and end are compared by Ticks, so an equal start and end passes.
-                        if (dti.StartValue != null && dti.EndValue != null &&
+                        if (dti != null && dti.StartValue != null && dti.EndValue != null &&
                                dti.StartValue.Value.Ticks > dti.EndValue.Value.Ticks)
                         {
                             message = Resources.StartEndValueMismatch;
@@ -251,6 +256,11 @@ namespace CentralModelLib.Model
                         {
                             message = Resources.ValueRequired;
                             return false;
+                        }
+                        // A null value is left unchecked when not Required, as for strings.
+                        if (addr == null)
+                        {
+                            return true;
                         }
 
                         Match m = Regex.Match(addr, ConfigurationItemValidator.ipv4Regex);
@@ -268,6 +278,10 @@ namespace CentralModelLib.Model
                         {
                             message = Resources.ValueRequired;
                             return false;
+                        }
+                        if (addr == null)
+                        {
+                            return true;
                         }
                         // Only the full eight-group form matches; compressed "::" notation fails.
                         Match m = Regex.Match(addr, ipv6Regex);

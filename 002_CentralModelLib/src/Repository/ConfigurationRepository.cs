@@ -219,10 +219,15 @@ namespace CentralModelLib.Repository
                                     }
                                     else
                                     {
-                                        ParseSettAsync(settitem, schemaitem);
-
-                                        // tu sme inicializovali nastavenia, notify to vsetko
-                                        OnRepoChangedAsync(true, null);
+                                        if (ParseSettAsync(settitem, schemaitem))
+                                        {
+                                            // tu sme inicializovali nastavenia, notify to vsetko
+                                            OnRepoChangedAsync(true, null);
+                                        }
+                                        else
+                                        {
+                                            OnRepoChangedAsync(false, SharedStrings.Resources.NotProperScheme);
+                                        }
                                     }
                                 }
                             }
@@ -252,7 +257,7 @@ namespace CentralModelLib.Repository
             }), result, str);
         }
 
-        private void ParseSettAsync(Telerik.Windows.Zip.ZipArchiveEntry settitem, Telerik.Windows.Zip.ZipArchiveEntry schemaitem)
+        private bool ParseSettAsync(Telerik.Windows.Zip.ZipArchiveEntry settitem, Telerik.Windows.Zip.ZipArchiveEntry schemaitem)
         {
             XmlDocument sett = new XmlDocument();
             sett.Load(settitem.Open());
@@ -271,8 +276,9 @@ namespace CentralModelLib.Repository
             this.Configuration.Version = sett.DocumentElement.Attributes[0].Value;
             this.Configuration.Crc = crc;
 
-            this.SetupRepo(sett, schemaStr);
+            bool parsed = this.SetupRepo(sett, schemaStr);
             schemaStr.Close();
+            return parsed;
         }
 
         private void ParseSett(XmlDocument sett, Stream schemaStr, bool asynchronous, uint crc)
@@ -285,8 +291,7 @@ namespace CentralModelLib.Repository
             if (schemaStr != null)
             {
                 this.db.SetSchema(schemaStr, crc);
-                this.SetupRepo(sett, schemaStr);
-                AppLib.RepositoryResultEventArgs e = new AppLib.RepositoryResultEventArgs() { Success = true };
+                AppLib.RepositoryResultEventArgs e = new AppLib.RepositoryResultEventArgs() { Success = this.SetupRepo(sett, schemaStr) };
                 if (asynchronous)
                 {
                     this.Done(e);
@@ -322,9 +327,8 @@ namespace CentralModelLib.Repository
                                 // same version and CRC does not download it again.
                                 this.db.SetSchema(tmpScheme.FullName, crc);
                                 schemafs.Seek(0, System.IO.SeekOrigin.Begin);
-                                this.SetupRepo(this.settingsHelper, schemafs);
+                                e = new AppLib.RepositoryResultEventArgs() { Success = this.SetupRepo(this.settingsHelper, schemafs) };
                             }
-                            e = new AppLib.RepositoryResultEventArgs() { Success = true };
                             tmpScheme.Delete();
                         }
                         this.OnRepoChanged(e);
@@ -342,8 +346,7 @@ namespace CentralModelLib.Repository
             }
             else
             {
-                this.SetupRepo(sett, schemaStr);
-                AppLib.RepositoryResultEventArgs e = new AppLib.RepositoryResultEventArgs() { Success = true };
+                AppLib.RepositoryResultEventArgs e = new AppLib.RepositoryResultEventArgs() { Success = this.SetupRepo(sett, schemaStr) };
                 if (asynchronous)
                 {
                     this.Done(e);
@@ -381,6 +384,12 @@ namespace CentralModelLib.Repository
                     this.OnRepoChanged(args);
                     this.Done(args);
                     tmpFileHelper.Delete();
+                    if (IoModulesSupported)
+                    {
+                        tmpIOFileHelper.Delete();
+                        tmpNotificationsFileHelper.Delete();
+                        tmpNotificationsScriptFileHelper.Delete();
+                    }
                     return;
                 }
 
@@ -480,6 +489,11 @@ namespace CentralModelLib.Repository
 
                         RemovedFromScript = tmpCurrConvCount > 0;
                     }
+                    // The notification script is only downloaded; like the files not read above,
+                    // it is not kept.
+                    tmpIOFileHelper.Delete();
+                    tmpNotificationsFileHelper.Delete();
+                    tmpNotificationsScriptFileHelper.Delete();
                 }
 
                 this.OnRepoChanged(new AppLib.RepositoryResultEventArgs() { Success = true });
@@ -576,7 +590,7 @@ namespace CentralModelLib.Repository
             catch
             {
             }
-            return true;
+            return false;
         }
 
         private bool ConvertIoConfiguration(int scriptVersion)
@@ -712,6 +726,8 @@ namespace CentralModelLib.Repository
                     tmpIOFileHelper.Delete();
                     tmpNotificationsFileHelper.Delete();
                     tmpScriptsVersionFileHelper.Delete();
+                    tmpIOScriptFileHelper.Delete();
+                    tmpNotificationsScriptFileHelper.Delete();
                 }
 
                 // After a successful save, the current values become the baseline that Revert
@@ -734,6 +750,9 @@ namespace CentralModelLib.Repository
                     if (IoModulesSupported)
                     {
                         tmpIOFileHelper.Delete();
+                        tmpIOScriptFileHelper?.Delete();
+                        tmpNotificationsFileHelper.Delete();
+                        tmpNotificationsScriptFileHelper.Delete();
                     }
 
                     AppLib.RepositoryResultEventArgs e;
@@ -1171,7 +1190,7 @@ namespace CentralModelLib.Repository
             return config;
         }
 
-        private void SetupRepo(XmlDocument sett, Stream schemaStr)
+        private bool SetupRepo(XmlDocument sett, Stream schemaStr)
         {
             try
             {
@@ -1354,16 +1373,18 @@ namespace CentralModelLib.Repository
                 {
                     this.Configuration.Options = d;
                 }), list.Select((e) => e.Value).ToList());
+                return true;
             }
             catch
             {
                 // On any parse failure the options are emptied. This makes Dirty false and reports
-                // NotProperScheme instead of throwing.
+                // NotProperScheme instead of throwing; false tells the caller.
                 Application.Current.Dispatcher.Invoke(() =>
                 {
                     this.Configuration.Options.Clear();
                     this.OnRepoChanged(new AppLib.RepositoryResultEventArgs() { Success = false, Info = SharedStrings.Resources.NotProperScheme });
                 });
+                return false;
             }
         }
 

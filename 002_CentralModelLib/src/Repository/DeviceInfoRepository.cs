@@ -193,12 +193,10 @@ namespace CentralModelLib.Repository
 
             try
             {
-                if (!seq.Transactions[0].Error)
-                {
-                    // The file is only deleted when the transfer succeeded. Delete failures are
-                    // ignored, so the result already sent stands.
-                    File.Delete(((pclibCS.Protocol.Transactions.RecvFile)seq.Transactions[0]).LocalPath);
-                }
+                // Both temp files are deleted whatever the transfers' results (the time file may be
+                // gone already). Delete failures are ignored, so the result already sent stands.
+                File.Delete(((pclibCS.Protocol.Transactions.RecvFile)seq.Transactions[0]).LocalPath);
+                File.Delete(((pclibCS.Protocol.Transactions.RecvFile)seq.Transactions[1]).LocalPath);
             }
             catch { }
         }

@@ -51,15 +51,13 @@ namespace CentralModelLib.Repository
                                 }
                             }
                         }
-
-                    try
-                    {
-                        // The temp log file is removed only after a successful download. Delete
-                        // errors are ignored.
-                        File.Delete(tmp);
-                    }
-                    catch { }
                 }
+                try
+                {
+                    // The temp log file is removed whatever the result. Delete errors are ignored.
+                    File.Delete(tmp);
+                }
+                catch { }
                 if (done != null)
                     done(b);
             });
@@ -91,12 +89,12 @@ namespace CentralModelLib.Repository
                                     a.CopyTo(zipA.Open());
                                 }
                             }
-                            try
-                            {
-                                File.Delete((t as RecvFile).LocalPath);
-                            }
-                            catch { }
                         }
+                        try
+                        {
+                            File.Delete((t as RecvFile).LocalPath);
+                        }
+                        catch { }
                     }
                 }
                 // done(false) is called here only when the log download could not start. Otherwise

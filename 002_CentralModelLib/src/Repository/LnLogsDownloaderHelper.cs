@@ -51,6 +51,9 @@ namespace CentralModelLib.Repository
 
         private void Done(bool val)
         {
+            // The lock file and the per-file copies belong to this download only.
+            _lockFile.Delete();
+            _logFiles?.ForEach(log => log.LocalFile.Delete());
             if (_done != null)
                 _done(val);
         }
@@ -60,6 +63,7 @@ namespace CentralModelLib.Repository
             _done = done;
 
             _actFile = 1;
+            _errorAfterLock = false;
 
             // The same temp file is used for the lock request, each poll reply and the unlock
             // value.
@@ -329,15 +333,16 @@ namespace CentralModelLib.Repository
                 return 0;
             });
 
-            // Opened outside the try, so a failure here throws instead of calling Done(false), and
-            // the lock has already been released.
-            Stream stream = new FileStream(_logFile, FileMode.Create, FileAccess.ReadWrite);
-            BinaryWriter writer = new BinaryWriter(stream); 
+            // The lock has already been released, so a failure here only ends in Done(false).
+            Stream stream = null;
+            BinaryWriter writer = null;
             Stream stream2 = null;
             BinaryReader reader = null;
 
             try
             {
+                stream = new FileStream(_logFile, FileMode.Create, FileAccess.ReadWrite);
+                writer = new BinaryWriter(stream);
                 foreach (LogFile log in _logFiles)
                 {
                     stream2 = new FileStream(log.LocalFile.FullName, FileMode.Open);
@@ -364,8 +369,8 @@ namespace CentralModelLib.Repository
                 if (stream2 != null) { stream2.Close(); stream2.Dispose(); }
             }
 
-            // The local copies are deleted only after a successful merge; if the merge fails they
-            // stay on disk.
+            // The local copies are deleted after a successful merge; Done deletes them on the other
+            // paths.
             foreach (LogFile log in _logFiles)
             {
                 try

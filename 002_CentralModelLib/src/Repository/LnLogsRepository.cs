@@ -107,6 +107,10 @@ namespace CentralModelLib.Repository
                     this.SetActLogFileName(tempFile, true);
                     this.FillLogs();
                 }
+                else
+                {
+                    File.Delete(tempFile);
+                }
 
                 done?.Invoke(b);
 
@@ -118,6 +122,7 @@ namespace CentralModelLib.Repository
             if (!ret)
             {
                 transactionIdle = true;
+                File.Delete(tempFile);
             }
 
             return ret;
@@ -144,9 +149,10 @@ namespace CentralModelLib.Repository
             }
             catch
             {
+                return false;
             }
-            // Returns true even when the copy throws or no file is open.
-            return true;
+            // False when no file is open or the copy fails.
+            return this.Opened;
         }
 
         public override bool LoadFromFile(string fileName)
@@ -307,7 +313,7 @@ namespace CentralModelLib.Repository
 
         private void RemoveFileWatcher()
         {
-            _fileWatcher.EnableRaisingEvents = true;
+            _fileWatcher.EnableRaisingEvents = false;
             _fileWatcher.Changed -= new System.IO.FileSystemEventHandler(FileChanged);
             _fileWatcher.Dispose();
             _fileWatcher = null;
@@ -332,6 +338,10 @@ namespace CentralModelLib.Repository
         public override void Dispose()
         {
             timer.Stop();
+            timer.Dispose();
+            if (_fileWatcher != null) this.RemoveFileWatcher();
+            // Deletes a downloaded temp file; a user-opened file is kept.
+            SetActLogFileName(null, false);
         }
     }
 }

@@ -72,27 +72,24 @@ namespace CentralModelLib.Repository
 
 			//Count check
 			var ecms = External.GetNotifications().Where(x => (x.version <= unitVersion) && (x.code != 0));
-			// Adding happens only when fewer entries exist than defined, and additions do not set
-			// changed; equal counts skip both branches even if the codes differ.
-			if (NotificationsConfiguration.Notifications.Count < ecms.Count())
+			// Every missing definition is added, and additions do not set changed; then any entry
+			// beyond the definitions' count is one whose code is no longer defined.
+			foreach (External.NotifDef notif in ecms)
 			{
-				foreach (External.NotifDef notif in ecms)
-				{
-					var actNotif = NotificationsConfiguration.Notifications.FirstOrDefault(x =>
-						x.TypeEnumValue == notif.code);
+				var actNotif = NotificationsConfiguration.Notifications.FirstOrDefault(x =>
+					x.TypeEnumValue == notif.code);
 
-					if (actNotif == null)
-					{
-						this.NotificationsConfiguration.Notifications.Add(
-							new NotificationModel()
-							{
-								Type = notif.name,
-								TypeEnumValue = notif.code
-							});
-					}
+				if (actNotif == null)
+				{
+					this.NotificationsConfiguration.Notifications.Add(
+						new NotificationModel()
+						{
+							Type = notif.name,
+							TypeEnumValue = notif.code
+						});
 				}
 			}
-			else if (NotificationsConfiguration.Notifications.Count > ecms.Count())
+			if (NotificationsConfiguration.Notifications.Count > ecms.Count())
 			{
 				// Iterates backwards so RemoveAt does not shift entries not yet checked.
 				for (int i = NotificationsConfiguration.Notifications.Count - 1; i > -1; i--)

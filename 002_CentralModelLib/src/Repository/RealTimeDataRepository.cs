@@ -75,7 +75,7 @@ namespace CentralModelLib.Repository
 
         public override void LoadFromDevice(EventHandler<RepositoryResultEventArgs> doneAction)
         {
-            LoadFromDevice(doneAction,null);
+            LoadFromDevice(doneAction, SerialNr);
         }
         public void LoadFromDevice(EventHandler<RepositoryResultEventArgs> doneAction, string serialNr = null)
         {
