@@ -193,11 +193,16 @@ namespace ServerViewLib
 
         private static void OnSelectedItemsPropertyChanged(DependencyObject target, DependencyPropertyChangedEventArgs args)
         {
+            var oldItems = args.OldValue as INotifyCollectionChanged;
+            if (oldItems != null)
+            {
+                oldItems.CollectionChanged -= ((ListBoxSelectedItemsBehavior)target).ContextSelectedItemsCollectionChanged;
+            }
             var eventArgs = args.NewValue as INotifyCollectionChanged;
             if (eventArgs != null)
             {
-                // Only the newly bound collection gets a handler here. The list box side is hooked
-                // in OnAttached.
+                // The replaced collection is unhooked above and the new one hooked here. The list
+                // box side is hooked in OnAttached.
                 eventArgs.CollectionChanged += ((ListBoxSelectedItemsBehavior)target).ContextSelectedItemsCollectionChanged;
             }
         }
@@ -281,6 +286,11 @@ namespace ServerViewLib
 
         private static void OnSelectedItemsPropertyChanged(DependencyObject target, DependencyPropertyChangedEventArgs args)
         {
+            var oldItems = args.OldValue as INotifyCollectionChanged;
+            if (oldItems != null)
+            {
+                oldItems.CollectionChanged -= ((RadListBoxSelectedItemsBehavior)target).ContextSelectedItemsCollectionChanged;
+            }
             var eventArgs = args.NewValue as INotifyCollectionChanged;
             if (eventArgs != null)
             {

@@ -165,9 +165,11 @@ namespace ServerViewLib
                 var t = this.gvm.SelectedItem;
                 this.lbGroups.SelectedItem = t;
             }
-
-            // The list selection is always cleared after that, whatever the earlier branch did.
-            this.lbGroups.SelectedItems.Clear();
+            else
+            {
+                // Otherwise the list selection is cleared.
+                this.lbGroups.SelectedItems.Clear();
+            }
         }
     }
 }

@@ -53,12 +53,13 @@ namespace ServerViewLib
         #region IDisposable Members
 
         /// <summary>
-        /// Only the group model is disposed here.
+        /// Disposes the group model and the embedded reporting view.
         /// </summary>
         public void Dispose()
         {
             if (lgvm != null)
                 lgvm.Dispose();
+            vLiftGroupReporting.Dispose();
         }
 
         #endregion

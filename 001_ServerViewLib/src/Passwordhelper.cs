@@ -13,8 +13,8 @@ namespace ServerViewLib
         #region properties
 
         /// <summary>
-        /// Last value written from the bound property. One field serves every box, so with several
-        /// boxes it holds whichever was set last.
+        /// Last value of the bound property, whether set from outside or typed. One field serves
+        /// every box, so with several boxes it holds whichever was set last.
         /// </summary>
         private static string _backUpPassword = null;
         /// <summary>
@@ -92,11 +92,12 @@ namespace ServerViewLib
             passwordBox.PasswordChanged -= PasswordChanged;
 
             // Skipped when the change came from the box itself; only outside changes are pushed
-            // into the box and remembered.
+            // into the box, and every change is remembered.
             if (!(bool)GetIsUpdating(passwordBox))
             {
-                passwordBox.Password = _backUpPassword = (string)e.NewValue;
+                passwordBox.Password = (string)e.NewValue;
             }
+            _backUpPassword = (string)e.NewValue;
             passwordBox.PasswordChanged += PasswordChanged;
         }
 
@@ -119,8 +120,8 @@ namespace ServerViewLib
         }
 
         /// <summary>
-        /// Hooks Navigated on the NavigationService found from the box, so the box has to sit
-        /// inside a navigation host.
+        /// Hooks Navigated on the NavigationService found from the box. Set in markup, the box is
+        /// not hosted yet, so the hook waits until it is loaded.
         /// </summary>
         private static void NavHelper(DependencyObject sender, DependencyPropertyChangedEventArgs e)
         {
@@ -130,6 +131,17 @@ namespace ServerViewLib
             NavigationService nav = null;
             if (passwordBox == null) return;
             nav = NavigationService.GetNavigationService(passwordBox);
+            if (nav == null)
+            {
+                RoutedEventHandler loaded = null;
+                loaded = (s, a) =>
+                {
+                    passwordBox.Loaded -= loaded;
+                    NavHelper(passwordBox, e);
+                };
+                passwordBox.Loaded += loaded;
+                return;
+            }
             _pwBox = passwordBox;
 
             if ((bool)e.OldValue)

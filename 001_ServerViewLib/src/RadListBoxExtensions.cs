@@ -6,6 +6,7 @@ using System.ComponentModel;
 using System.Windows.Data;
 using System.Collections;
 using System.Collections.Generic;
+using System.Runtime.CompilerServices;
 
 namespace ServerViewLib
 {
@@ -30,10 +31,12 @@ namespace ServerViewLib
             new UIPropertyMetadata(false, OnIsSynchronizedWithCurrentItemChanged));
 
         /// <summary>
-        /// Remembers, per list box, the collection whose view is hooked, so a new ItemsSource is
-        /// noticed and hooked once.
+        /// Remembers, per list box, the collection whose view is hooked and the handler hooked to
+        /// it, so a new ItemsSource is noticed and hooked once. The tables hold the list boxes
+        /// weakly, and an unloaded list box is unhooked, so closed windows can be collected.
         /// </summary>
-        static readonly Dictionary<RadListBox, object> ListBoxSources = new Dictionary<RadListBox, object>();
+        static readonly ConditionalWeakTable<RadListBox, object> ListBoxSources = new ConditionalWeakTable<RadListBox, object>();
+        static readonly ConditionalWeakTable<RadListBox, EventHandler> ViewHandlers = new ConditionalWeakTable<RadListBox, EventHandler>();
 
         public static void OnIsSynchronizedWithCurrentItemChanged(DependencyObject s, DependencyPropertyChangedEventArgs e)
         {
@@ -42,21 +45,34 @@ namespace ServerViewLib
             {
                 bool mode = (bool)e.NewValue;
 
-                SelectionChangedEventHandler selectionChangedHandler = (s1, e2) =>
-                {
-                    OnSelectionChanged(listBox, listBox.SelectedItem);
-                };
-
                 if (mode)
                 {
                     listBox.Loaded += OnLoaded;
-                    listBox.SelectionChanged += selectionChangedHandler;
+                    listBox.Unloaded += OnUnloaded;
+                    listBox.SelectionChanged += OnListBoxSelectionChanged;
                 }
                 else
                 {
                     listBox.Loaded -= OnLoaded;
-                    listBox.SelectionChanged -= selectionChangedHandler;
+                    listBox.Unloaded -= OnUnloaded;
+                    listBox.SelectionChanged -= OnListBoxSelectionChanged;
                 }
+            }
+        }
+
+        private static void OnListBoxSelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            var listBox = (RadListBox)sender;
+            OnSelectionChanged(listBox, listBox.SelectedItem);
+        }
+
+        private static void OnUnloaded(object sender, RoutedEventArgs e)
+        {
+            // No source: the view is unhooked, and Loaded hooks it again.
+            var listBox = sender as RadListBox;
+            if (listBox != null)
+            {
+                ActivateCollectionIfNecessary(listBox, null);
             }
         }
 
@@ -85,12 +101,11 @@ namespace ServerViewLib
         {
             // On first sight the collection is recorded and hooked. The same collection again
             // returns early, and a different one is rehooked.
-            if (!ListBoxSources.ContainsKey(listBox))
-                ListBoxSources.Add(listBox, collection);
-            else if (ListBoxSources[listBox] == collection)
+            object oldCollection;
+            if (!ListBoxSources.TryGetValue(listBox, out oldCollection))
+                ListBoxSources.Add(listBox, oldCollection = collection);
+            else if (oldCollection == collection)
                 return;
-
-            var oldCollection = ListBoxSources[listBox];
 
             ICollectionView newView = CollectionViewSource.GetDefaultView(collection);
 
@@ -99,16 +114,18 @@ namespace ServerViewLib
                 listBox.SelectedItem = newView.CurrentItem;
             };
 
-            if (oldCollection != null)
+            EventHandler oldHandler;
+            if (oldCollection != null && ViewHandlers.TryGetValue(listBox, out oldHandler))
             {
                 ICollectionView oldView = CollectionViewSource.GetDefaultView(oldCollection);
                 if (oldView != null)
                 {
-                    oldView.CurrentChanged -= viewCurrentChangedHandler;
+                    oldView.CurrentChanged -= oldHandler;
                 }
             }
 
-            ListBoxSources[listBox] = collection;
+            ListBoxSources.AddOrUpdate(listBox, collection);
+            ViewHandlers.AddOrUpdate(listBox, viewCurrentChangedHandler);
 
             if (newView != null)
             {

@@ -27,10 +27,15 @@ namespace ServerViewLib
         }
 
         /// <summary>
-        /// Only hooks the new collection; a replaced collection stays subscribed.
+        /// Unhooks the replaced collection and hooks the new one.
         /// </summary>
         private static void OnSelectedItemsPropertyChanged(DependencyObject target, DependencyPropertyChangedEventArgs args)
         {
+            var oldValue = args.OldValue as INotifyCollectionChanged;
+            if (oldValue != null)
+            {
+                oldValue.CollectionChanged -= ((RadTreeViewSelectedItemsBehavior)target).ContextSelectedItems_CollectionChanged;
+            }
             var newValue = args.NewValue as INotifyCollectionChanged;
             if (newValue == null)
             {

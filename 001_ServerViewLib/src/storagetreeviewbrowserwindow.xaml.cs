@@ -17,6 +17,8 @@ namespace ServerViewLib
             InitializeComponent();
 
             Messenger.Default.Register<FinishActionRequest>(this, CloseWindow);
+            // A closed window no longer answers the finish message of a later one.
+            Closed += (s, e) => Messenger.Default.Unregister<FinishActionRequest>(this);
         }
 
         /// <summary>

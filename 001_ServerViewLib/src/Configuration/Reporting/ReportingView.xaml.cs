@@ -34,13 +34,19 @@ namespace ServerViewLib.Configuration.Reporting
     }
 
     /// <summary>
-    /// Handlers are hooked only when the new DataContext is a ReportingViewModel. Any other value
-    /// leaves vm as it was.
+    /// Handlers are moved from the old vm to the new DataContext only when it is a
+    /// ReportingViewModel. Any other value leaves vm as it was.
     /// </summary>
     void ReportingView_DataContextChanged(object sender, DependencyPropertyChangedEventArgs e)
     {
       if (this.DataContext is ServerViewModelLib.Configuration.Reporting.ReportingViewModel)
       {
+        if (vm != null)
+        {
+          vm.OutgoingCallsFilterSettingsInvoked -= vm_OutgoingCallsFilterSettingsInvoked;
+          vm.AlarmCallsFilterSettingsInvoked -= vm_AlarmCallsFilterSettingsInvoked;
+          vm.CheckingCallsFilterSettingsInvoked -= vm_CheckingCallsFilterSettingsInvoked;
+        }
         vm = this.DataContext as ServerViewModelLib.Configuration.Reporting.ReportingViewModel;
         vm.OutgoingCallsFilterSettingsInvoked += new Action<ReportingFilterOutgoingViewModel>(vm_OutgoingCallsFilterSettingsInvoked);
         vm.AlarmCallsFilterSettingsInvoked += new Action<ReportingFilterAlarmViewModel>(vm_AlarmCallsFilterSettingsInvoked);
