@@ -140,10 +140,10 @@ namespace ControlPanel
 
     private void Window_Closed(object sender, EventArgs e)
     {
-      // The resize frame on both sides is taken off so the saved size matches what SetPosition
-      // assigns to Width and Height on the next start.
-      AppConfigProvider<ConfigData>.GetConfigData.WindowHeight = this.ActualHeight - SystemParameters.ResizeFrameHorizontalBorderHeight * 2;
-      AppConfigProvider<ConfigData>.GetConfigData.WindowWidth = this.ActualWidth - SystemParameters.ResizeFrameVerticalBorderWidth * 2;
+      // The actual size includes the frame, as Width and Height do, so it is saved as it is for
+      // SetPosition to assign on the next start.
+      AppConfigProvider<ConfigData>.GetConfigData.WindowHeight = this.ActualHeight;
+      AppConfigProvider<ConfigData>.GetConfigData.WindowWidth = this.ActualWidth;
       
       AppConfigProvider<ConfigData>.GetConfigData.WindowLeft = this.Left;
       AppConfigProvider<ConfigData>.GetConfigData.WindowTop = this.Top;
@@ -191,9 +191,8 @@ namespace ControlPanel
     private void CreateCanExecuted(object sender, CanExecuteRoutedEventArgs e)
     {
       Page page = ((ContentContext as AppLib.NewMenuItem).Page);
-      // Unlike the other CanExecute handlers, this one has no check that the page implements
-      // ICreate.
-      e.CanExecute = (((((Page)page)) as ICreate).CanExecuteCreate());
+      // A page that does not implement ICreate can't create, as in the other CanExecute handlers.
+      e.CanExecute = (((((Page)page)) as ICreate)?.CanExecuteCreate() == true);
     }
 
     private void CreateExecuted(object sender, ExecutedRoutedEventArgs e)

@@ -713,9 +713,10 @@ namespace ControlPanel
                         _window.Close();
                     }
                 }
-                catch
+                catch (Exception ex)
                 {
-
+                    // The new language is stored, so it still applies after a restart by hand.
+                    new ErrorWindow().ShowDialog(_window, SharedStrings.Resources.AppNameControlPanel, ex.Message, SharedStrings.Resources.LanguageChangeMessage);
                 }
             }
         }
