@@ -83,6 +83,7 @@ namespace L8VideoPlayer
         /// Signature of the function pointer passed to native code. It must match the native
         /// callback in argument order and use Cdecl.
         /// </summary>
+        [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
         private delegate void VideoPlayerCallbackFunc(ELnRet status, int frameIdx, IntPtr frame, int width, int height);
         public delegate void VideoPlayerCallback(bool result, Bitmap bitmap, int frame);
 
