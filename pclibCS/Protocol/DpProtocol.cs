@@ -42,7 +42,10 @@ namespace pclibCS.Protocol
         public ILnDispatcher Dispatcher { get; set; }
         public string RemoteDescription { get; private set; }
         public int RemoteProtocolVersion { get; private set; }
-        public bool IsConnected { get { return _client != null; } }
+        /// <summary>
+        /// False as soon as Close ends the connection from this side, before Disconnected comes.
+        /// </summary>
+        public bool IsConnected { get { return _client != null && !_closing; } }
         public DateTime LastReceived { get; private set; }
 
         public event Action<JsonObject> EventReceived;

@@ -87,9 +87,10 @@ namespace pclibCS.Database.Model
                 });
             };
 
+            // A read asked for after the session was closed waits for the next session's Init.
             lock (_readsBeforeInit)
             {
-                if (!_initialized)
+                if (!_initialized || !_protocol.IsConnected)
                 {
                     _readsBeforeInit.Add(read);
                     return;
