@@ -723,11 +723,8 @@ namespace CentralModelLib.Repository
                 tmpFileHelper.Delete();
                 if (IoModulesSupported)
                 {
-                    tmpIOFileHelper.Delete();
-                    tmpNotificationsFileHelper.Delete();
+                    this.DeleteTmpScriptFiles();
                     tmpScriptsVersionFileHelper.Delete();
-                    tmpIOScriptFileHelper.Delete();
-                    tmpNotificationsScriptFileHelper.Delete();
                 }
 
                 // After a successful save, the current values become the baseline that Revert
@@ -749,10 +746,7 @@ namespace CentralModelLib.Repository
                     tmpFileHelper.Delete();
                     if (IoModulesSupported)
                     {
-                        tmpIOFileHelper.Delete();
-                        tmpIOScriptFileHelper?.Delete();
-                        tmpNotificationsFileHelper.Delete();
-                        tmpNotificationsScriptFileHelper.Delete();
+                        this.DeleteTmpScriptFiles();
                     }
 
                     AppLib.RepositoryResultEventArgs e;
@@ -900,7 +894,8 @@ namespace CentralModelLib.Repository
         private void DeleteTmpScriptFiles()
         {
             tmpIOFileHelper.Delete();
-            tmpIOScriptFileHelper.Delete();
+            // Unset when no script was compiled yet (a save that sends no scripts).
+            tmpIOScriptFileHelper?.Delete();
             tmpNotificationsScriptFileHelper.Delete();
             tmpNotificationsFileHelper.Delete();
         }
