@@ -1,5 +1,5 @@
 /* Stand-in for the maker's native video player library (l8_video_player), which
- * 004_L8VideoPlayer/src/External.cs calls. Built as l8_video_player.dll.so, the first name .NET
+ * L8VideoPlayer/External.cs calls. Built as l8_video_player.dll.so, the first name .NET
  * tries on Linux for DllImport("l8_video_player.dll").
  * The archives are the regular files of the opened folder in name order: index, name, last
  * modification time (Unix seconds) and size. Its frame format is its own: a file's bytes read as
