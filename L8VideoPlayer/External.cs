@@ -107,43 +107,26 @@ namespace L8VideoPlayer
                 frame[i + 2] = c;
             }
 
-            Bitmap image;
+            Bitmap image = new Bitmap(width, height, PixelFormat.Format24bppRgb);
 
-            using (var ms = new MemoryStream(frame))
+            Rectangle bRect = new Rectangle(0, 0, image.Width, image.Height);
+            BitmapData bData = image.LockBits(bRect, ImageLockMode.ReadWrite, image.PixelFormat);
+
+            var scan0 = bData.Scan0;
+
+            // GDI+ pads each row to a multiple of 4 bytes. When there is no padding, one copy
+            // is enough. For width 10 a row is 30 bytes but the stride is 32, so rows are
+            // copied one at a time.
+            if (bData.Stride == width * 3)
             {
-                image = new Bitmap(width, height, PixelFormat.Format24bppRgb);
-
-                Rectangle bRect = new Rectangle(0, 0, image.Width, image.Height);
-                BitmapData bData = image.LockBits(bRect, ImageLockMode.ReadWrite, image.PixelFormat);
-
-                var scan0 = bData.Scan0;
-
-                // GDI+ pads each row to a multiple of 4 bytes. When there is no padding, one copy
-                // is enough. For width 10 a row is 30 bytes but the stride is 32, so rows are
-                // copied one at a time.
-                if (bData.Stride == width * 3)
-                {
-                    Marshal.Copy(frame, 0, scan0, frame.Length);
-                }
-                else
-                {
-                    for (int row = 0; row < height; row++)
-                        Marshal.Copy(frame, row * width * 3, scan0 + row * bData.Stride, width * 3);
-                }
-                image.UnlockBits(bData);
+                Marshal.Copy(frame, 0, scan0, frame.Length);
             }
-
-            Rectangle sRect = new Rectangle(0, 0, width, height);
-
-            Bitmap image1 = new Bitmap(sRect.Width, sRect.Height);
-            
-            using (var gp = System.Drawing.Graphics.FromImage(image1))
+            else
             {
-                gp.DrawImage(image,
-                    new Rectangle(0, 0, image1.Width, image1.Height), sRect, GraphicsUnit.Pixel);
+                for (int row = 0; row < height; row++)
+                    Marshal.Copy(frame, row * width * 3, scan0 + row * bData.Stride, width * 3);
             }
-
-            image1.Dispose();
+            image.UnlockBits(bData);
 
             return image;
         }
@@ -242,20 +225,20 @@ namespace L8VideoPlayer
             {
                 if (EntryPoints.VideoPlayerGetArchiveFirst(psrArch) == ELnRet.LN_OK)
                 {
-                    LN_VIDEO_ARCHIVE_S a = new LN_VIDEO_ARCHIVE_S();
+                    LN_VIDEO_ARCHIVE_S first = new LN_VIDEO_ARCHIVE_S();
 
-                    Marshal.PtrToStructure(psrArch, a);
+                    Marshal.PtrToStructure(psrArch, first);
 
-                    ret.Add(a);
+                    ret.Add(first);
 
                     while (EntryPoints.VideoPlayerGetArchiveNext(psrArch) == ELnRet.LN_OK && 
                            psrArch != IntPtr.Zero)
                     {
-                        LN_VIDEO_ARCHIVE_S b = new LN_VIDEO_ARCHIVE_S();
+                        LN_VIDEO_ARCHIVE_S next = new LN_VIDEO_ARCHIVE_S();
 
-                        Marshal.PtrToStructure(psrArch, b);
+                        Marshal.PtrToStructure(psrArch, next);
 
-                        ret.Add(b);
+                        ret.Add(next);
                     }
 
                     return ret;
