@@ -42,40 +42,40 @@ namespace L8VideoPlayer
         {
             public const string _dllName = "l8_video_player.dll";
 
-            [DllImport("l8_video_player.dll", EntryPoint = "l8_video_player_open", CallingConvention = CallingConvention.Cdecl)]
+            [DllImport(_dllName, EntryPoint = "l8_video_player_open", CallingConvention = CallingConvention.Cdecl)]
             public static extern ELnRet VideoPlayerOpen([MarshalAs(UnmanagedType.LPStr)] string dirpath, IntPtr frame_clbk);
 
-            [DllImport("l8_video_player.dll", EntryPoint = "l8_video_player_close", CallingConvention = CallingConvention.Cdecl)]
+            [DllImport(_dllName, EntryPoint = "l8_video_player_close", CallingConvention = CallingConvention.Cdecl)]
             public static extern ELnRet VideoPlayerClose();
 
-            [DllImport("l8_video_player.dll", EntryPoint = "l8_video_player_get_archive_first", CallingConvention = CallingConvention.Cdecl)]
+            [DllImport(_dllName, EntryPoint = "l8_video_player_get_archive_first", CallingConvention = CallingConvention.Cdecl)]
             public static extern ELnRet VideoPlayerGetArchiveFirst(IntPtr arch);
 
-            [DllImport("l8_video_player.dll", EntryPoint = "l8_video_player_get_archive_next", CallingConvention = CallingConvention.Cdecl)]
+            [DllImport(_dllName, EntryPoint = "l8_video_player_get_archive_next", CallingConvention = CallingConvention.Cdecl)]
             public static extern ELnRet VideoPlayerGetArchiveNext(IntPtr arch);
 
-            [DllImport("l8_video_player.dll", EntryPoint = "l8_video_player_play", CallingConvention = CallingConvention.Cdecl)]
+            [DllImport(_dllName, EntryPoint = "l8_video_player_play", CallingConvention = CallingConvention.Cdecl)]
             public static extern ELnRet VideoPlayerPlay(int arch_index, int fps, ref int frames);
 
-            [DllImport("l8_video_player.dll", EntryPoint = "l8_video_player_stop", CallingConvention = CallingConvention.Cdecl)]
+            [DllImport(_dllName, EntryPoint = "l8_video_player_stop", CallingConvention = CallingConvention.Cdecl)]
             public static extern ELnRet VideoPlayerStop();
 
-            [DllImport("l8_video_player.dll", EntryPoint = "l8_video_player_pause", CallingConvention = CallingConvention.Cdecl)]
+            [DllImport(_dllName, EntryPoint = "l8_video_player_pause", CallingConvention = CallingConvention.Cdecl)]
             public static extern ELnRet VideoPlayerPause();
 
-            [DllImport("l8_video_player.dll", EntryPoint = "l8_video_player_resume", CallingConvention = CallingConvention.Cdecl)]
+            [DllImport(_dllName, EntryPoint = "l8_video_player_resume", CallingConvention = CallingConvention.Cdecl)]
             public static extern ELnRet VideoPlayerResume();
 
-            [DllImport("l8_video_player.dll", EntryPoint = "l8_video_player_seek", CallingConvention = CallingConvention.Cdecl)]
+            [DllImport(_dllName, EntryPoint = "l8_video_player_seek", CallingConvention = CallingConvention.Cdecl)]
             public static extern ELnRet VideoPlayerSeek(LN_VIDEO_SEEK_TYPE_E type, int offset);
 
-            [DllImport("l8_video_player.dll", EntryPoint = "l8_trace_init", CallingConvention = CallingConvention.Cdecl)]
+            [DllImport(_dllName, EntryPoint = "l8_trace_init", CallingConvention = CallingConvention.Cdecl)]
             public static extern void TraceInit();
 
-            [DllImport("l8_video_player.dll", EntryPoint = "l8_video_player_set_fps", CallingConvention = CallingConvention.Cdecl)]
+            [DllImport(_dllName, EntryPoint = "l8_video_player_set_fps", CallingConvention = CallingConvention.Cdecl)]
             public static extern ELnRet VideoPlayerSetFps(int fps);
 
-            [DllImport("l8_video_player.dll", EntryPoint = "l8_video_player_play_file_name", CallingConvention = CallingConvention.Cdecl)]
+            [DllImport(_dllName, EntryPoint = "l8_video_player_play_file_name", CallingConvention = CallingConvention.Cdecl)]
             public static extern ELnRet VideoPlayerPlayFileName([MarshalAs(UnmanagedType.LPStr)] string file_name, int fps, ref int frames);
         }
 
