@@ -843,22 +843,22 @@ namespace serverModelLib
                             idList.Add(elem);
                         }
 
-                        foreach (var test in curList)
+                        foreach (var waitingEdge in curList)
                         {
-                            IDictionary<uint, DoneCheckQueuItem> testDict;
+                            IDictionary<uint, DoneCheckQueuItem> waiterDict;
                             DoneCheckQueuItem found;
-                            IEntityBase someOtherEnt = (IEntityBase)((IModelCollectionBase)_collections[test.RowType]).GetRow(test.Id);
+                            IEntityBase someOtherEnt = (IEntityBase)((IModelCollectionBase)_collections[waitingEdge.RowType]).GetRow(waitingEdge.Id);
                             // The waiter may still be pending, so the queue item is used when it
                             // is not yet in its collection.
                             if (someOtherEnt == null)
-                                if (mappingDoneCheckQueue.TryGetValue(test.RowType, out testDict))
-                                    if (testDict.TryGetValue(test.Id, out found))
+                                if (mappingDoneCheckQueue.TryGetValue(waitingEdge.RowType, out waiterDict))
+                                    if (waiterDict.TryGetValue(waitingEdge.Id, out found))
                                         someOtherEnt = found.Entity;
                             
                             var otherRow = GetEntityCollection(otherType).GetRow(otherId);
                             if (someOtherEnt != null && otherRow != null)
                             {
-                                someOtherEnt.AddToCollNoBinding(test.FieldInfo, otherRow);
+                                someOtherEnt.AddToCollNoBinding(waitingEdge.FieldInfo, otherRow);
                                 logger.Trace("MtM (OtM) relation created {0}:{1} => {2}:{3}", someOtherEnt.GetType().Name,
                                     someOtherEnt.Id, otherRow.GetType().Name, ((IEntityBase)otherRow).Id);
                             }
@@ -890,41 +890,41 @@ namespace serverModelLib
                         {
                             return;
                         }
-                            var valOb = curColl.ElementAt(i);
-                            DoneCheckQueuItem tuple;
+                            var waitingEdge = curColl.ElementAt(i);
+                            DoneCheckQueuItem waiter;
                             // Assumes the waiter's row type has a queue dictionary, which Fetch
                             // creates before queuing edges.
-                            if (!mappingDoneCheckQueue[valOb.RowType].TryGetValue(valOb.Id, out tuple))
+                            if (!mappingDoneCheckQueue[waitingEdge.RowType].TryGetValue(waitingEdge.Id, out waiter))
                             {
                                 continue;
                             }
 
-                            if (valOb.Attribute is ManyToManyAttribute)
+                            if (waitingEdge.Attribute is ManyToManyAttribute)
                             {
-                                tuple.Entity.AddToCollNoBinding(valOb.FieldInfo, ent);
-                                logger.Trace("MtM (OtM) relation created {0}:{1} => {2}:{3}", tuple.Entity.GetType().Name, tuple.Entity.Id, ent.GetType().Name, ent.Id);
+                                waiter.Entity.AddToCollNoBinding(waitingEdge.FieldInfo, ent);
+                                logger.Trace("MtM (OtM) relation created {0}:{1} => {2}:{3}", waiter.Entity.GetType().Name, waiter.Entity.Id, ent.GetType().Name, ent.Id);
                             }
                             else // ManyToOne
                             {
-                                valOb.FieldInfo.SetValue(tuple.Entity, ent);
+                                waitingEdge.FieldInfo.SetValue(waiter.Entity, ent);
                                 // Marks one missing reference as resolved. The probe edge matches
                                 // because RelEdge equality ignores FieldInfo and Attribute.
-                                tuple.RemoveEdge(new RelEdge(ent.GetRow().GetType(), ent.Id, null, null));
-                                logger.Trace("MtO relation created {0}:{1} => {2}:{3}", tuple.Entity.GetType().Name,
-                                    tuple.Entity.Id, ent.GetType().Name, ent.Id);
-                                if (tuple.MissingRel == 0)
+                                waiter.RemoveEdge(new RelEdge(ent.GetRow().GetType(), ent.Id, null, null));
+                                logger.Trace("MtO relation created {0}:{1} => {2}:{3}", waiter.Entity.GetType().Name,
+                                    waiter.Entity.Id, ent.GetType().Name, ent.Id);
+                                if (waiter.MissingRel == 0)
                                 {
                                     // Updating before adding lets this entity serve its own
                                     // waiters first, then it becomes visible in the collection.
-                                    Update(tuple.Entity);
-                                    ((IModelCollectionBase)_collections[tuple.Entity.GetRow().GetType()]).AddItem(tuple.Entity);
+                                    Update(waiter.Entity);
+                                    ((IModelCollectionBase)_collections[waiter.Entity.GetRow().GetType()]).AddItem(waiter.Entity);
 
                                     logger.Trace("all dependencies done for {0}:{1}",
-                                        tuple.Entity.GetType().Name, tuple.Entity.Id);
+                                        waiter.Entity.GetType().Name, waiter.Entity.Id);
                                 }
                                 else
                                 {
-                                    doBfs(tuple.Entity);
+                                    doBfs(waiter.Entity);
                                 }
                             }
                         }
@@ -947,7 +947,7 @@ namespace serverModelLib
             IDictionary<uint, DoneCheckQueuItem> innerDict;
             DoneCheckQueuItem queueItem;
 
-            bool hasCircularDependency = false;
+            bool hasUnqueuedTarget = false;
             List<IEntityBase> entList = new List<IEntityBase>();
             var queue = new LinkedList<IEntityBase>();
             // do bfs to test if we can resolve circle
@@ -973,7 +973,7 @@ namespace serverModelLib
                             // cycle.
                             queue.Clear();
                             // can't do anything with this edges connected to it missing
-                            hasCircularDependency = true;
+                            hasUnqueuedTarget = true;
                             logger.Trace("could not resolve circular dependencies.");
                             break;
                         }
@@ -981,7 +981,7 @@ namespace serverModelLib
                     outerEnt.Visited = true;
                     entList.Add(outerEnt);
                 }
-                if (!hasCircularDependency)
+                if (!hasUnqueuedTarget)
                 {
                     queue.RemoveFirst();
                 }
@@ -994,7 +994,7 @@ namespace serverModelLib
                 ent.Visited = false;
             }
 
-            if (hasCircularDependency)
+            if (hasUnqueuedTarget)
             {
                 // there is nothing more that can be done... drop entity
                 return;
