@@ -31,13 +31,13 @@ namespace serverModelLib
 
         private class RelEdge
         {
-            public RelEdge(Type type, uint Id, FieldInfo fieldInfo,
-                OrmMappingAttribute mTMAttr)
+            public RelEdge(Type type, uint id, FieldInfo fieldInfo,
+                OrmMappingAttribute attribute)
             {
                 RowType = type;
-                this.Id = Id;
+                this.Id = id;
                 FieldInfo = fieldInfo;
-                Attribute = mTMAttr;
+                Attribute = attribute;
             }
 
             public override bool Equals(object obj)
@@ -214,9 +214,9 @@ namespace serverModelLib
             {
                 return;
             }
-            object ret = null;
-            _collections.TryGetValue(obj.GetType(), out ret);
-            var coll = ((IModelCollectionBase)ret);
+            object collection = null;
+            _collections.TryGetValue(obj.GetType(), out collection);
+            var coll = ((IModelCollectionBase)collection);
             var modelObj = coll.GetRow(obj) as IEntityBase;
             if (modelObj == null)
             {
@@ -248,9 +248,9 @@ namespace serverModelLib
             {
                 return;
             }
-            object ret = null;
-            _collections.TryGetValue(obj.GetType(), out ret);
-            ((IModelCollectionBase)ret).RemoveRow(obj);
+            object collection = null;
+            _collections.TryGetValue(obj.GetType(), out collection);
+            ((IModelCollectionBase)collection).RemoveRow(obj);
             var modelObj = CreateModelObject(obj);
             logger.Trace("server deleted entity {0}:{1}", modelObj.GetType().Name, modelObj.Id);
 
@@ -273,8 +273,8 @@ namespace serverModelLib
             {
                 return;
             }
-            object ret = null;
-            _collections.TryGetValue(obj.GetType(), out ret);
+            object collection = null;
+            _collections.TryGetValue(obj.GetType(), out collection);
             var modelObj = CreateModelObject(obj);
             logger.Trace("server created entity {0}:{1}", modelObj.GetType().Name, modelObj.Id);
 
@@ -282,7 +282,7 @@ namespace serverModelLib
 
             if (modelObj.EagerFields.Count == 0)
             {
-                ((IModelCollectionBase)ret).AddItem(modelObj);
+                ((IModelCollectionBase)collection).AddItem(modelObj);
             }
             else
             {
@@ -292,9 +292,9 @@ namespace serverModelLib
 
         private void mapper_RowError(GenTableBase obj, string name, string desc)
         {
-            object ret = null;
-            _collections.TryGetValue(obj.GetType(), out ret);
-            var modelObj = ((IModelCollectionBase)ret).GetRow(obj);
+            object collection = null;
+            _collections.TryGetValue(obj.GetType(), out collection);
+            var modelObj = ((IModelCollectionBase)collection).GetRow(obj);
             // maybe the row was for example deleted before the onDataError was invoked
             if (modelObj == null)
                 return;
@@ -330,9 +330,9 @@ namespace serverModelLib
         private void SetCollections()
         {
             var typesAssem = this.GetType().Assembly;
-            var unit = typesAssem.GetTypes().Where(
+            var entityTypes = typesAssem.GetTypes().Where(
                     t => t.ToString().StartsWith("serverModelLib.Model"));
-            foreach (var type in unit)
+            foreach (var type in entityTypes)
             {
                 IModelCollectionBase entColl;
                 entColl = ModelCollectionBase<IEntityBase>.CreateInstance(type);
@@ -401,15 +401,15 @@ namespace serverModelLib
             }
             foreach (var tuple in instance.MtMProperties.Values)
             {
-                var addObj = Utils.DynamicCast(tuple.Item1.GetValue(instance), tuple.Item1.FieldType);
-                var copyObj = Utils.DynamicCast(Activator.CreateInstance(addObj.GetType()), addObj.GetType());
-                foreach (IEntityBase obj in addObj)
+                var collection = Utils.DynamicCast(tuple.Item1.GetValue(instance), tuple.Item1.FieldType);
+                var copyObj = Utils.DynamicCast(Activator.CreateInstance(collection.GetType()), collection.GetType());
+                foreach (IEntityBase obj in collection)
                 {
                     copyObj.Add(Utils.DynamicCast(obj, obj.GetType()));
                 }
                 foreach (var cleanupObj in copyObj)
                 {
-                    addObj.Remove(cleanupObj);
+                    collection.Remove(cleanupObj);
                 }
             }
             ((IModelCollectionBase)_collections[instance.GetRow().GetType()]).RemoveItem(instance);
@@ -764,14 +764,14 @@ namespace serverModelLib
                             if (otherEnt != null && _collections.TryGetValue(curEntry.RowType, out otherColl))
                             {
                                 // grabs existing entry from the collection
-                                var ret = ((IModelCollectionBase)otherColl).GetRow(curEntry.Id);
-                                if (ret != null)
+                                var owner = ((IModelCollectionBase)otherColl).GetRow(curEntry.Id);
+                                if (owner != null)
                                 {
-                                    ((IEntityBase)ret).RemFromCollNoBinding(curEntry.FieldInfo,
+                                    ((IEntityBase)owner).RemFromCollNoBinding(curEntry.FieldInfo,
                                         otherEnt);
                                     logger.Trace("MtM (OtM) relationship deleted " +
-                                        "{0}:{1} xx=> {2}:{3}", ret.GetType().Name,
-                                        ((IEntityBase)ret).Id, otherEnt.GetType().Name, ((IEntityBase)otherEnt).Id);
+                                        "{0}:{1} xx=> {2}:{3}", owner.GetType().Name,
+                                        ((IEntityBase)owner).Id, otherEnt.GetType().Name, ((IEntityBase)otherEnt).Id);
                                 }
                             }
                         }
