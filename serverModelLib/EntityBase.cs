@@ -95,7 +95,7 @@ namespace serverModelLib
 				if(field.Item2 is ManyToOneAttribute)
 				{
 					var att = field.Item2 as ManyToOneAttribute;
-					uint index = 0;
+					uint id = 0;
 
 					if(value != null)
 					{
@@ -106,10 +106,10 @@ namespace serverModelLib
 						if(!val.Accepted)
 							throw new InvalidOperationException("Assigned entity not managed by ServerModel yet.");
 
-						index = val.Id;
+						id = val.Id;
 					}
 
-					base.UpdateColumn(att.ColumnName, index);
+					base.UpdateColumn(att.ColumnName, id);
 				}
             }
             else
