@@ -39,7 +39,7 @@ namespace serverModelLib.Model
         // Rebuilds the time from stored seconds and converts it to local time. A stored 0 reads
         // back as 1970-01-01 UTC shown in local time.
         DateTime result = new DateTime ( 1970, 1, 1);
-        result = result.AddSeconds ( (double)_row.time_stamp);
+        result = result.AddSeconds ( _row.time_stamp);
         return result.ToLocalTime();
       }
     }
@@ -165,7 +165,7 @@ namespace serverModelLib.Model
         // A row with no solution time yet stores 0 and therefore reads back as the 1970 epoch, not
         // as an empty value.
         DateTime result = new DateTime ( 1970, 1, 1);
-        result = result.AddSeconds ( (double)_row.solution_time);
+        result = result.AddSeconds ( _row.solution_time);
         return result.ToLocalTime();
       }
     }
