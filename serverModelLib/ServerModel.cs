@@ -31,13 +31,13 @@ namespace serverModelLib
 
         private class RelEdge
         {
-            public RelEdge(Type type, uint Id, FieldInfo fieldInfo,
-                OrmMappingAttribute mTMAttr)
+            public RelEdge(Type type, uint id, FieldInfo fieldInfo,
+                OrmMappingAttribute attribute)
             {
                 RowType = type;
-                this.Id = Id;
+                this.Id = id;
                 FieldInfo = fieldInfo;
-                Attribute = mTMAttr;
+                Attribute = attribute;
             }
 
             public override bool Equals(object obj)
@@ -214,9 +214,9 @@ namespace serverModelLib
             {
                 return;
             }
-            object ret = null;
-            _collections.TryGetValue(obj.GetType(), out ret);
-            var coll = ((IModelCollectionBase)ret);
+            object collection = null;
+            _collections.TryGetValue(obj.GetType(), out collection);
+            var coll = ((IModelCollectionBase)collection);
             var modelObj = coll.GetRow(obj) as IEntityBase;
             if (modelObj == null)
             {
@@ -248,9 +248,9 @@ namespace serverModelLib
             {
                 return;
             }
-            object ret = null;
-            _collections.TryGetValue(obj.GetType(), out ret);
-            ((IModelCollectionBase)ret).RemoveRow(obj);
+            object collection = null;
+            _collections.TryGetValue(obj.GetType(), out collection);
+            ((IModelCollectionBase)collection).RemoveRow(obj);
             var modelObj = CreateModelObject(obj);
             logger.Trace("server deleted entity {0}:{1}", modelObj.GetType().Name, modelObj.Id);
 
@@ -273,8 +273,8 @@ namespace serverModelLib
             {
                 return;
             }
-            object ret = null;
-            _collections.TryGetValue(obj.GetType(), out ret);
+            object collection = null;
+            _collections.TryGetValue(obj.GetType(), out collection);
             var modelObj = CreateModelObject(obj);
             logger.Trace("server created entity {0}:{1}", modelObj.GetType().Name, modelObj.Id);
 
@@ -282,7 +282,7 @@ namespace serverModelLib
 
             if (modelObj.EagerFields.Count == 0)
             {
-                ((IModelCollectionBase)ret).AddItem(modelObj);
+                ((IModelCollectionBase)collection).AddItem(modelObj);
             }
             else
             {
@@ -292,9 +292,9 @@ namespace serverModelLib
 
         private void mapper_RowError(GenTableBase obj, string name, string desc)
         {
-            object ret = null;
-            _collections.TryGetValue(obj.GetType(), out ret);
-            var modelObj = ((IModelCollectionBase)ret).GetRow(obj);
+            object collection = null;
+            _collections.TryGetValue(obj.GetType(), out collection);
+            var modelObj = ((IModelCollectionBase)collection).GetRow(obj);
             // maybe the row was for example deleted before the onDataError was invoked
             if (modelObj == null)
                 return;
@@ -330,9 +330,9 @@ namespace serverModelLib
         private void SetCollections()
         {
             var typesAssem = this.GetType().Assembly;
-            var unit = typesAssem.GetTypes().Where(
+            var entityTypes = typesAssem.GetTypes().Where(
                     t => t.ToString().StartsWith("serverModelLib.Model"));
-            foreach (var type in unit)
+            foreach (var type in entityTypes)
             {
                 IModelCollectionBase entColl;
                 entColl = ModelCollectionBase<IEntityBase>.CreateInstance(type);
@@ -401,15 +401,15 @@ namespace serverModelLib
             }
             foreach (var tuple in instance.MtMProperties.Values)
             {
-                var addObj = Utils.DynamicCast(tuple.Item1.GetValue(instance), tuple.Item1.FieldType);
-                var copyObj = Utils.DynamicCast(Activator.CreateInstance(addObj.GetType()), addObj.GetType());
-                foreach (IEntityBase obj in addObj)
+                var collection = Utils.DynamicCast(tuple.Item1.GetValue(instance), tuple.Item1.FieldType);
+                var copyObj = Utils.DynamicCast(Activator.CreateInstance(collection.GetType()), collection.GetType());
+                foreach (IEntityBase obj in collection)
                 {
                     copyObj.Add(Utils.DynamicCast(obj, obj.GetType()));
                 }
                 foreach (var cleanupObj in copyObj)
                 {
-                    addObj.Remove(cleanupObj);
+                    collection.Remove(cleanupObj);
                 }
             }
             ((IModelCollectionBase)_collections[instance.GetRow().GetType()]).RemoveItem(instance);
@@ -764,14 +764,14 @@ namespace serverModelLib
                             if (otherEnt != null && _collections.TryGetValue(curEntry.RowType, out otherColl))
                             {
                                 // grabs existing entry from the collection
-                                var ret = ((IModelCollectionBase)otherColl).GetRow(curEntry.Id);
-                                if (ret != null)
+                                var owner = ((IModelCollectionBase)otherColl).GetRow(curEntry.Id);
+                                if (owner != null)
                                 {
-                                    ((IEntityBase)ret).RemFromCollNoBinding(curEntry.FieldInfo,
+                                    ((IEntityBase)owner).RemFromCollNoBinding(curEntry.FieldInfo,
                                         otherEnt);
                                     logger.Trace("MtM (OtM) relationship deleted " +
-                                        "{0}:{1} xx=> {2}:{3}", ret.GetType().Name,
-                                        ((IEntityBase)ret).Id, otherEnt.GetType().Name, ((IEntityBase)otherEnt).Id);
+                                        "{0}:{1} xx=> {2}:{3}", owner.GetType().Name,
+                                        ((IEntityBase)owner).Id, otherEnt.GetType().Name, ((IEntityBase)otherEnt).Id);
                                 }
                             }
                         }
@@ -843,22 +843,22 @@ namespace serverModelLib
                             idList.Add(elem);
                         }
 
-                        foreach (var test in curList)
+                        foreach (var waitingEdge in curList)
                         {
-                            IDictionary<uint, DoneCheckQueuItem> testDict;
+                            IDictionary<uint, DoneCheckQueuItem> waiterDict;
                             DoneCheckQueuItem found;
-                            IEntityBase someOtherEnt = (IEntityBase)((IModelCollectionBase)_collections[test.RowType]).GetRow(test.Id);
+                            IEntityBase someOtherEnt = (IEntityBase)((IModelCollectionBase)_collections[waitingEdge.RowType]).GetRow(waitingEdge.Id);
                             // The waiter may still be pending, so the queue item is used when it
                             // is not yet in its collection.
                             if (someOtherEnt == null)
-                                if (mappingDoneCheckQueue.TryGetValue(test.RowType, out testDict))
-                                    if (testDict.TryGetValue(test.Id, out found))
+                                if (mappingDoneCheckQueue.TryGetValue(waitingEdge.RowType, out waiterDict))
+                                    if (waiterDict.TryGetValue(waitingEdge.Id, out found))
                                         someOtherEnt = found.Entity;
                             
                             var otherRow = GetEntityCollection(otherType).GetRow(otherId);
                             if (someOtherEnt != null && otherRow != null)
                             {
-                                someOtherEnt.AddToCollNoBinding(test.FieldInfo, otherRow);
+                                someOtherEnt.AddToCollNoBinding(waitingEdge.FieldInfo, otherRow);
                                 logger.Trace("MtM (OtM) relation created {0}:{1} => {2}:{3}", someOtherEnt.GetType().Name,
                                     someOtherEnt.Id, otherRow.GetType().Name, ((IEntityBase)otherRow).Id);
                             }
@@ -890,41 +890,41 @@ namespace serverModelLib
                         {
                             return;
                         }
-                            var valOb = curColl.ElementAt(i);
-                            DoneCheckQueuItem tuple;
+                            var waitingEdge = curColl.ElementAt(i);
+                            DoneCheckQueuItem waiter;
                             // Assumes the waiter's row type has a queue dictionary, which Fetch
                             // creates before queuing edges.
-                            if (!mappingDoneCheckQueue[valOb.RowType].TryGetValue(valOb.Id, out tuple))
+                            if (!mappingDoneCheckQueue[waitingEdge.RowType].TryGetValue(waitingEdge.Id, out waiter))
                             {
                                 continue;
                             }
 
-                            if (valOb.Attribute is ManyToManyAttribute)
+                            if (waitingEdge.Attribute is ManyToManyAttribute)
                             {
-                                tuple.Entity.AddToCollNoBinding(valOb.FieldInfo, ent);
-                                logger.Trace("MtM (OtM) relation created {0}:{1} => {2}:{3}", tuple.Entity.GetType().Name, tuple.Entity.Id, ent.GetType().Name, ent.Id);
+                                waiter.Entity.AddToCollNoBinding(waitingEdge.FieldInfo, ent);
+                                logger.Trace("MtM (OtM) relation created {0}:{1} => {2}:{3}", waiter.Entity.GetType().Name, waiter.Entity.Id, ent.GetType().Name, ent.Id);
                             }
                             else // ManyToOne
                             {
-                                valOb.FieldInfo.SetValue(tuple.Entity, ent);
+                                waitingEdge.FieldInfo.SetValue(waiter.Entity, ent);
                                 // Marks one missing reference as resolved. The probe edge matches
                                 // because RelEdge equality ignores FieldInfo and Attribute.
-                                tuple.RemoveEdge(new RelEdge(ent.GetRow().GetType(), ent.Id, null, null));
-                                logger.Trace("MtO relation created {0}:{1} => {2}:{3}", tuple.Entity.GetType().Name,
-                                    tuple.Entity.Id, ent.GetType().Name, ent.Id);
-                                if (tuple.MissingRel == 0)
+                                waiter.RemoveEdge(new RelEdge(ent.GetRow().GetType(), ent.Id, null, null));
+                                logger.Trace("MtO relation created {0}:{1} => {2}:{3}", waiter.Entity.GetType().Name,
+                                    waiter.Entity.Id, ent.GetType().Name, ent.Id);
+                                if (waiter.MissingRel == 0)
                                 {
                                     // Updating before adding lets this entity serve its own
                                     // waiters first, then it becomes visible in the collection.
-                                    Update(tuple.Entity);
-                                    ((IModelCollectionBase)_collections[tuple.Entity.GetRow().GetType()]).AddItem(tuple.Entity);
+                                    Update(waiter.Entity);
+                                    ((IModelCollectionBase)_collections[waiter.Entity.GetRow().GetType()]).AddItem(waiter.Entity);
 
                                     logger.Trace("all dependencies done for {0}:{1}",
-                                        tuple.Entity.GetType().Name, tuple.Entity.Id);
+                                        waiter.Entity.GetType().Name, waiter.Entity.Id);
                                 }
                                 else
                                 {
-                                    doBfs(tuple.Entity);
+                                    doBfs(waiter.Entity);
                                 }
                             }
                         }
@@ -947,7 +947,7 @@ namespace serverModelLib
             IDictionary<uint, DoneCheckQueuItem> innerDict;
             DoneCheckQueuItem queueItem;
 
-            bool hasCircularDependency = false;
+            bool hasUnqueuedTarget = false;
             List<IEntityBase> entList = new List<IEntityBase>();
             var queue = new LinkedList<IEntityBase>();
             // do bfs to test if we can resolve circle
@@ -973,7 +973,7 @@ namespace serverModelLib
                             // cycle.
                             queue.Clear();
                             // can't do anything with this edges connected to it missing
-                            hasCircularDependency = true;
+                            hasUnqueuedTarget = true;
                             logger.Trace("could not resolve circular dependencies.");
                             break;
                         }
@@ -981,7 +981,7 @@ namespace serverModelLib
                     outerEnt.Visited = true;
                     entList.Add(outerEnt);
                 }
-                if (!hasCircularDependency)
+                if (!hasUnqueuedTarget)
                 {
                     queue.RemoveFirst();
                 }
@@ -994,7 +994,7 @@ namespace serverModelLib
                 ent.Visited = false;
             }
 
-            if (hasCircularDependency)
+            if (hasUnqueuedTarget)
             {
                 // there is nothing more that can be done... drop entity
                 return;
