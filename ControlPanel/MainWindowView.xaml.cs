@@ -167,7 +167,7 @@ namespace ControlPanel
     private void ResetFilterCanExecuted(object sender, CanExecuteRoutedEventArgs e)
     {
       Page page = ((ContentContext as AppLib.NewMenuItem).Page);
-      e.CanExecute = (((((Page)page)) as IResetFilter) != null);
+      e.CanExecute = ((page as IResetFilter) != null);
     }
 
     private void ExportCanExecuted(object sender, CanExecuteRoutedEventArgs e)
@@ -175,7 +175,7 @@ namespace ControlPanel
       Page page = ((ContentContext as AppLib.NewMenuItem).Page);
       if (((page) as IExport) != null)
       {
-        e.CanExecute = ((((Page)page)) as IExport).CanExecuteExport();
+        e.CanExecute = (page as IExport).CanExecuteExport();
       }
       else
       {
@@ -192,7 +192,7 @@ namespace ControlPanel
     {
       Page page = ((ContentContext as AppLib.NewMenuItem).Page);
       // A page that does not implement ICreate can't create, as in the other CanExecute handlers.
-      e.CanExecute = (((((Page)page)) as ICreate)?.CanExecuteCreate() == true);
+      e.CanExecute = ((page as ICreate)?.CanExecuteCreate() == true);
     }
 
     private void CreateExecuted(object sender, ExecutedRoutedEventArgs e)
@@ -205,7 +205,7 @@ namespace ControlPanel
       Page page = ((ContentContext as AppLib.NewMenuItem).Page);
       if (((page) as IDelete) != null)
       {
-        e.CanExecute = ((((Page)page)) as IDelete).CanExecuteDelete();
+        e.CanExecute = (page as IDelete).CanExecuteDelete();
       }
       else
       {
@@ -223,7 +223,7 @@ namespace ControlPanel
       Page page = ((ContentContext as AppLib.NewMenuItem).Page);
       if (((page) as IImport) != null)
       {
-        e.CanExecute = ((((Page)page)) as IImport).CanExecuteImport();
+        e.CanExecute = (page as IImport).CanExecuteImport();
       }
       else
       {
