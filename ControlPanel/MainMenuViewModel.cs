@@ -253,14 +253,14 @@ public class MainMenuViewModel : System.ComponentModel.INotifyPropertyChanged
 
     private void BuildMainMenu()
     {
-        NewMenuItem kStorageRoot = new NewMenuItem(Strings.MainMenuConfiguration, "MainMenuConfiguration");
+        NewMenuItem configurationRoot = new NewMenuItem(Strings.MainMenuConfiguration, "MainMenuConfiguration");
         // Shared by the lifts page and the intercom-surveillance page. Both are gated on the same
         // right, so it is non-null wherever it is used below.
         LiftsViewModel liftsViewModel = null;
         if (LoggedUser.User.IsAdmin || LoggedUser.User.Rights.LiftManagement)
         {
             NewMenuItem item = new NewMenuItem(Strings.Intercoms, "Intercoms", typeof(LiftsView)) { IsPinViewVisible = false };
-            kStorageRoot.Items.Add(item);
+            configurationRoot.Items.Add(item);
             ((LiftsView)item.Page).VM = (liftsViewModel = new LiftsViewModel());
 
             // The casts below rely on the view exposing the assigned LiftsViewModel as its
@@ -277,7 +277,7 @@ public class MainMenuViewModel : System.ComponentModel.INotifyPropertyChanged
         if (LoggedUser.User.IsAdmin || LoggedUser.User.Rights.UserManagement)
         {
             NewMenuItem item = new NewMenuItem(Strings.Users, "Users", typeof(UsersView));
-            kStorageRoot.Items.Add(item);
+            configurationRoot.Items.Add(item);
             item.ContextMenuItems.Add(new ContextMenuItem { Command = ((UsersViewModel)item.Page.DataContext).CreateUserRootCmd, Content = Strings.CreateUser, StringIcon = "\ue109" });
             item.ContextMenuItems.Add(new ContextMenuItem { Command = ((UsersViewModel)item.Page.DataContext).DeleteCmd, Content = Strings.DeleteUser, StringIcon = "\ue108" });
             item.ContextMenuItems.Add(new ContextMenuItem { IsEnabled = LoggedUser.User.Rights.ExportUsers, HasContextMenu = true, ContextContent = ((UsersViewModel)item.Page.DataContext).ExportContextContent, Content = Strings.ExportUnderlineE, StringIcon = "\ue15e" });
@@ -287,7 +287,7 @@ public class MainMenuViewModel : System.ComponentModel.INotifyPropertyChanged
         if (LoggedUser.User.IsAdmin || LoggedUser.User.Rights.RoleManagement)
         {
             NewMenuItem item = new NewMenuItem(Strings.Roles, "Roles", typeof(RolesView));
-            kStorageRoot.Items.Add(item);
+            configurationRoot.Items.Add(item);
             item.ContextMenuItems.Add(new ContextMenuItem { Command = ((RolesViewModel)item.Page.DataContext).CreateRoleCmd, Content = Strings.CreateRole, StringIcon = "\ue109" });
             item.ContextMenuItems.Add(new ContextMenuItem { Command = ((RolesViewModel)item.Page.DataContext).DeleteCmd, Content = Strings.DeleteRole, StringIcon = "\ue108" });
         }
@@ -297,7 +297,7 @@ public class MainMenuViewModel : System.ComponentModel.INotifyPropertyChanged
             // Groups and reporting pages are passed as instances because they need the main
             // window; the other pages are given by type.
             NewMenuItem item = new NewMenuItem(Strings.Groups, "Groups", new GroupsView { MainWindow = _window });
-            kStorageRoot.Items.Add(item);
+            configurationRoot.Items.Add(item);
             item.ContextMenuItems.Add(new ContextMenuItem { Command = ((GroupsViewModel)item.Page.DataContext).CreateGroupCmd, Content = Strings.CreateGroup, StringIcon = "\ue109" });
             item.ContextMenuItems.Add(new ContextMenuItem { Command = ((GroupsViewModel)item.Page.DataContext).DeleteCmd, Content = Strings.DeleteGroup, StringIcon = "\ue108" });
         }
@@ -306,7 +306,7 @@ public class MainMenuViewModel : System.ComponentModel.INotifyPropertyChanged
         if (LoggedUser.User.IsAdmin || LoggedUser.User.Rights.CheckingCallsSettings)
         {
             NewMenuItem item = new NewMenuItem(Strings.Server_RoleDetailView_CallServer, "Server_RoleDetailView_CallServer", typeof(CallServerView));
-            kStorageRoot.Items.Add(item);
+            configurationRoot.Items.Add(item);
         }
 
         if (LoggedUser.User.IsAdmin || LoggedUser.User.Rights.EmailServer)
@@ -315,19 +315,19 @@ public class MainMenuViewModel : System.ComponentModel.INotifyPropertyChanged
             // Save requests from the reporting page go through the shared save command.
             vm.SaveDbRequest += model_SaveDbRequest;
             NewMenuItem item = new NewMenuItem(Strings.EmailServerMenu, "EmailServerMenu", new ReportingView { DataContext = vm, MainWindow = _window });
-            kStorageRoot.Items.Add(item);
+            configurationRoot.Items.Add(item);
         }
 
         if (LoggedUser.User.IsAdmin || LoggedUser.User.Rights.Maps)
         {
             NewMenuItem item = new NewMenuItem(Strings.Server_MapsManagerView_MapsManager, "Server_MapsManagerView_MapsManager", typeof(MapsManagerView));
-            kStorageRoot.Items.Add(item);
+            configurationRoot.Items.Add(item);
         }
 
         if (LoggedUser.User.IsAdmin || LoggedUser.User.Rights.Plans)
         {
             NewMenuItem item = new NewMenuItem(Strings.Server_PlansManagerView_PlansManager, "Server_PlansManagerView_PlansManager", typeof(PlansManagerView));
-            kStorageRoot.Items.Add(item);
+            configurationRoot.Items.Add(item);
             item.ContextMenuItems.Add(new ContextMenuItem { Command = ((PlansManagerViewModel)item.Page.DataContext).AddPlanCmd, Content = Strings.Server_PlansManagerView_AddPlan, StringIcon = "\ue109" });
             item.ContextMenuItems.Add(new ContextMenuItem { Command = ((PlansManagerViewModel)item.Page.DataContext).DeleteCmd, Content = Strings.Server_PlansManagerView_DeletePlan, StringIcon = "\ue108" });
             item.ContextMenuItems.Add(new ContextMenuItem { Command = ((PlansManagerViewModel)item.Page.DataContext).ChangePlanCmd, Content = Strings.Server_PlansManagerView_ChangePlan, StringIcon = "\ue13c" });
@@ -336,7 +336,7 @@ public class MainMenuViewModel : System.ComponentModel.INotifyPropertyChanged
 
         if (LoggedUser.User.IsAdmin || LoggedUser.User.Rights.Storages)
         {
-            kStorageRoot.Items.Add(new NewMenuItem(Strings.Server_StorageManagerView_Storagemanager, "Server_StorageManagerView_Storagemanager", typeof(StorageManagerView)));
+            configurationRoot.Items.Add(new NewMenuItem(Strings.Server_StorageManagerView_Storagemanager, "Server_StorageManagerView_Storagemanager", typeof(StorageManagerView)));
         } 
         else 
         {
@@ -346,9 +346,9 @@ public class MainMenuViewModel : System.ComponentModel.INotifyPropertyChanged
 
         // A root is added only if it has items. The same rule applies to the calls, map and
         // surveillance roots.
-        if (kStorageRoot.Items.Count > 0)
+        if (configurationRoot.Items.Count > 0)
         {
-            _menuItems.Add(kStorageRoot);
+            _menuItems.Add(configurationRoot);
         }
 
         if (LoggedUser.User.IsAdmin)
@@ -356,26 +356,26 @@ public class MainMenuViewModel : System.ComponentModel.INotifyPropertyChanged
             // Added after the root is placed in the menu. An admin always has earlier items, so
             // the root is already present.
             NewMenuItem item = new NewMenuItem(Strings.Server_ConfigManagerView_ConfigManager, "Server_ConfigManagerView_ConfigManager", typeof(ConfigManagerView));
-            kStorageRoot.Items.Add(item);
+            configurationRoot.Items.Add(item);
         }
 
         
 
         //Calls
-        NewMenuItem kCallsRoot = new NewMenuItem(Strings.Calls, "Calls");
+        NewMenuItem callsRoot = new NewMenuItem(Strings.Calls, "Calls");
 
         if (LoggedUser.User.IsAdmin || LoggedUser.User.Rights.LogsAlarmCalls)
         {
             // Call logs and surveillance show the pin option; the lifts page sets it false.
             NewMenuItem item = new NewMenuItem(Strings.Server_RoleDetailView_LogsAlarmCalls, "Server_RoleDetailView_LogsAlarmCalls", typeof(AlarmCallView)) { IsPinViewVisible = true };
-            kCallsRoot.Items.Add(item);
+            callsRoot.Items.Add(item);
             item.ContextMenuItems.Add(new ContextMenuItem { Command = ((AlarmCallViewModel)item.Page.DataContext).LoadArchivedCallsCmd, Content = Strings.MainMenu_LoadCallsFromArchive, StringIcon = "\ue118" } );           
         }
 
         if (LoggedUser.User.IsAdmin || LoggedUser.User.Rights.LogsCheckingCalls)
         {
             NewMenuItem item = new NewMenuItem(Strings.Server_RoleDetailView_LogsCheckingCalls, "Server_RoleDetailView_LogsCheckingCalls", typeof(CheckingCallView)) {IsPinViewVisible = true};
-            kCallsRoot.Items.Add(item);
+            callsRoot.Items.Add(item);
             item.ContextMenuItems.Add(new ContextMenuItem { Command = ((CheckingCallViewModel)item.Page.DataContext).LoadArchivedCallsCmd, Content = Strings.MainMenu_LoadCallsFromArchive, StringIcon = "\ue118" });
         }
 
@@ -383,46 +383,46 @@ public class MainMenuViewModel : System.ComponentModel.INotifyPropertyChanged
         if (LoggedUser.User.IsAdmin || LoggedUser.User.Rights.LogsOutgoingCalls)
         {
             NewMenuItem item = new NewMenuItem(Strings.Server_RoleDetailView_LogsOutgoingCalls, "Server_RoleDetailView_LogsOutgoingCalls", typeof(OutgoingCallView)) { IsPinViewVisible = true };
-            kCallsRoot.Items.Add(item);
+            callsRoot.Items.Add(item);
         }
 
         if (LoggedUser.User.IsAdmin || LoggedUser.User.Rights.LogsErrorCalls)
         {
             NewMenuItem item = new NewMenuItem(Strings.Server_RoleDetailView_LogsErrorCalls, "Server_RoleDetailView_LogsErrorCalls", typeof(ErrorCallsView)) { IsPinViewVisible = true };
-            kCallsRoot.Items.Add(item);
+            callsRoot.Items.Add(item);
         }
 
-        if (kCallsRoot.Items.Count > 0)
+        if (callsRoot.Items.Count > 0)
         {
-            _menuItems.Add(kCallsRoot);
+            _menuItems.Add(callsRoot);
         }
 
 
 
         //Map
-        NewMenuItem kMapRoot = new NewMenuItem(Strings.Map, "Map");
+        NewMenuItem mapRoot = new NewMenuItem(Strings.Map, "Map");
 
         if (LoggedUser.User.IsAdmin || LoggedUser.User.Rights.SurveillanceGlobalMap)
         {
             NewMenuItem item = new NewMenuItem(Strings.Server_SurveillanceView_GlobalMapSurveillance, "Server_SurveillanceView_GlobalMapSurveillance", typeof(GlobalMapView));
-            kMapRoot.Items.Add(item);
+            mapRoot.Items.Add(item);
             item.ContextMenuItems.Add(new ContextMenuItem { Command = ((GlobalMapViewModel)item.Page.DataContext).RefreshCmd, Content = Strings.Server_SurveillanceView_RefreshLifts, StringIcon = "\ue117" });
             item.ContextMenuItems.Add(new ContextMenuItem { Command = ((GlobalMapViewModel)item.Page.DataContext).ResetCmd, Content = Strings.ResetFilters, StringIcon = "\ue10a" });
         }
 
-        if (kMapRoot.Items.Count > 0)
+        if (mapRoot.Items.Count > 0)
         {
-            _menuItems.Add(kMapRoot);
+            _menuItems.Add(mapRoot);
         }
 
 
         //Intercoms
-        NewMenuItem kSurveillanceRoot = new NewMenuItem(Strings.Surveillance, "Surveillance");
+        NewMenuItem surveillanceRoot = new NewMenuItem(Strings.Surveillance, "Surveillance");
 
         if (LoggedUser.User.IsAdmin || LoggedUser.User.Rights.LiftManagement)
         {
             NewMenuItem item = new NewMenuItem(Strings.Server_SurveillanceView_IntercomSurveillance, "Server_SurveillanceView_IntercomSurveillance", typeof(IntercomsSurveillance)) { IsPinViewVisible = true };
-            kSurveillanceRoot.Items.Add(item);
+            surveillanceRoot.Items.Add(item);
             // Reuses the lifts page's view model, so surveillance and lift setup work on one set
             // of lifts and commands.
             item.Page.DataContext = liftsViewModel;
@@ -432,9 +432,9 @@ public class MainMenuViewModel : System.ComponentModel.INotifyPropertyChanged
             item.ContextMenuItems.Add(new ContextMenuItem { Command = ((LiftsViewModel)item.Page.DataContext).ZoomOutCmd, Content = Strings.ZoomOut, StringIcon = "\ue108" });
         }
 
-        if (kSurveillanceRoot.Items.Count > 0)
+        if (surveillanceRoot.Items.Count > 0)
         {
-            _menuItems.Add(kSurveillanceRoot);
+            _menuItems.Add(surveillanceRoot);
         }
 
         // A user with no rights at all is logged out and shown why.
