@@ -71,9 +71,9 @@ public class MainMenuViewModel : System.ComponentModel.INotifyPropertyChanged
     /// Each case selects the configuration root by its header key, then the sub-page by page type.
     /// If the page is not in the menu, the user lacks that right, so an access error is shown.
     /// </summary>
-    private void MenuNavigator_Navigating(IEntityBase arg1, MenuType arg2)
+    private void MenuNavigator_Navigating(IEntityBase entity, MenuType menuType)
     {
-        switch (arg2)
+        switch (menuType)
         {
             case MenuType.Call:
             {
@@ -98,7 +98,7 @@ public class MainMenuViewModel : System.ComponentModel.INotifyPropertyChanged
                         OnPropertyChanged("SelectedSubMenuItem");
                         // Called only after the page is selected. The Map case selects its page
                         // without this call.
-                        MenuNavigator.NavigateConcreteEntity(arg1);
+                        MenuNavigator.NavigateConcreteEntity(entity);
                     }
                     else
                     {
@@ -147,7 +147,7 @@ public class MainMenuViewModel : System.ComponentModel.INotifyPropertyChanged
                     {
                         SelectedSubMenuItem = item;
                         OnPropertyChanged("SelectedSubMenuItem");
-                        MenuNavigator.NavigateConcreteEntity(arg1);
+                        MenuNavigator.NavigateConcreteEntity(entity);
                     }
                     else
                     {
@@ -160,9 +160,9 @@ public class MainMenuViewModel : System.ComponentModel.INotifyPropertyChanged
         }
     }
 
-    private void DbCache_HasErrorsChanged(bool obj)
+    private void DbCache_HasErrorsChanged(bool hasErrors)
     {
-        HasDbErrors = obj;
+        HasDbErrors = hasErrors;
     }
     #endregion
 

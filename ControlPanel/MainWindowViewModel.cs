@@ -518,13 +518,13 @@ namespace ControlPanel
             LicenseStateNotify(MinFreeLicenseCount);
         }
 
-        void Mapper_ProgressChanged(int obj)
+        void Mapper_ProgressChanged(int progress)
         {
         }
 
-        void Mapper_BusyChanged(bool obj)
+        void Mapper_BusyChanged(bool isBusy)
         {
-            IsBusyWindow.IsBusy = obj;
+            IsBusyWindow.IsBusy = isBusy;
         }
 
         void LoggedUser_LogoutUser()
@@ -1008,30 +1008,30 @@ namespace ControlPanel
                 LicenseType = (LicenseType)type;
         }
 
-        private void view_UsbPasswordChanged(string obj)
+        private void view_UsbPasswordChanged(string password)
         {
             // set password in model
-            _connectViewModel.SetUsbPassword(obj);
+            _connectViewModel.SetUsbPassword(password);
         }
 
-        void _connectViewModel_UsbPasswordSet(string obj)
+        void _connectViewModel_UsbPasswordSet(string password)
         {
-            _connectView.SetUsbPassword(obj);
+            _connectView.SetUsbPassword(password);
         }
 
         void _connectViewModel_Canceled()
         {
         }
 
-        void _connectViewModel_PasswordSet(string obj)
+        void _connectViewModel_PasswordSet(string password)
         {
             // set password in view
-            _connectView.SetPassword(obj);
+            _connectView.SetPassword(password);
         }
 
-        void w_PasswordChanged(string obj)
+        void w_PasswordChanged(string password)
         {
-            _connectViewModel.SetPassword(obj);
+            _connectViewModel.SetPassword(password);
         }
 
 
