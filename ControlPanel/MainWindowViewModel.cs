@@ -910,7 +910,7 @@ namespace ControlPanel
             _repository.ConnectTcpRepository.SaveToFile();
             _repository.ConnectRepository.SaveToFile();
             _connectViewModel.DisposeEvents();
-            _connectView.PasswordChanged -= w_PasswordChanged;
+            _connectView.PasswordChanged -= view_PasswordChanged;
             _connectView.UsbPasswordChanged -= view_UsbPasswordChanged;
             _connectViewModel.PasswordChanged -= _connectViewModel_PasswordSet;
             _connectViewModel.UsbPasswordChanged -= _connectViewModel_UsbPasswordSet;
@@ -918,7 +918,7 @@ namespace ControlPanel
 
         private void SetConnectEvents(ConnectView view)
         {
-            view.PasswordChanged += w_PasswordChanged;
+            view.PasswordChanged += view_PasswordChanged;
             view.UsbPasswordChanged += view_UsbPasswordChanged;
 
             _connectViewModel.PasswordChanged += _connectViewModel_PasswordSet;
@@ -1029,7 +1029,7 @@ namespace ControlPanel
             _connectView.SetPassword(password);
         }
 
-        void w_PasswordChanged(string password)
+        void view_PasswordChanged(string password)
         {
             _connectViewModel.SetPassword(password);
         }

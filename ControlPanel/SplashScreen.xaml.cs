@@ -18,12 +18,12 @@ namespace ControlPanel
         }
 
 
-        private void RadButton_Click(object sender, RoutedEventArgs e)
+        private void CloseButton_Click(object sender, RoutedEventArgs e)
         {
             Close();
         }
 
-        private void Hyperlink_Click(object sender, RoutedEventArgs e)
+        private void LicenseLink_Click(object sender, RoutedEventArgs e)
         {
             // Any failure to start the process is swallowed, here and for the EULA link, so a
             // click never throws.
@@ -41,7 +41,7 @@ namespace ControlPanel
             }
         }
 
-        private void Hyperlink_Click_1(object sender, RoutedEventArgs e)
+        private void EulaLink_Click(object sender, RoutedEventArgs e)
         {
             try
             {
