@@ -518,13 +518,13 @@ namespace ControlPanel
             LicenseStateNotify(MinFreeLicenseCount);
         }
 
-        void Mapper_ProgressChanged(int obj)
+        void Mapper_ProgressChanged(int progress)
         {
         }
 
-        void Mapper_BusyChanged(bool obj)
+        void Mapper_BusyChanged(bool isBusy)
         {
-            IsBusyWindow.IsBusy = obj;
+            IsBusyWindow.IsBusy = isBusy;
         }
 
         void LoggedUser_LogoutUser()
@@ -910,7 +910,7 @@ namespace ControlPanel
             _repository.ConnectTcpRepository.SaveToFile();
             _repository.ConnectRepository.SaveToFile();
             _connectViewModel.DisposeEvents();
-            _connectView.PasswordChanged -= w_PasswordChanged;
+            _connectView.PasswordChanged -= view_PasswordChanged;
             _connectView.UsbPasswordChanged -= view_UsbPasswordChanged;
             _connectViewModel.PasswordChanged -= _connectViewModel_PasswordSet;
             _connectViewModel.UsbPasswordChanged -= _connectViewModel_UsbPasswordSet;
@@ -918,7 +918,7 @@ namespace ControlPanel
 
         private void SetConnectEvents(ConnectView view)
         {
-            view.PasswordChanged += w_PasswordChanged;
+            view.PasswordChanged += view_PasswordChanged;
             view.UsbPasswordChanged += view_UsbPasswordChanged;
 
             _connectViewModel.PasswordChanged += _connectViewModel_PasswordSet;
@@ -1008,30 +1008,30 @@ namespace ControlPanel
                 LicenseType = (LicenseType)type;
         }
 
-        private void view_UsbPasswordChanged(string obj)
+        private void view_UsbPasswordChanged(string password)
         {
             // set password in model
-            _connectViewModel.SetUsbPassword(obj);
+            _connectViewModel.SetUsbPassword(password);
         }
 
-        void _connectViewModel_UsbPasswordSet(string obj)
+        void _connectViewModel_UsbPasswordSet(string password)
         {
-            _connectView.SetUsbPassword(obj);
+            _connectView.SetUsbPassword(password);
         }
 
         void _connectViewModel_Canceled()
         {
         }
 
-        void _connectViewModel_PasswordSet(string obj)
+        void _connectViewModel_PasswordSet(string password)
         {
             // set password in view
-            _connectView.SetPassword(obj);
+            _connectView.SetPassword(password);
         }
 
-        void w_PasswordChanged(string obj)
+        void view_PasswordChanged(string password)
         {
-            _connectViewModel.SetPassword(obj);
+            _connectViewModel.SetPassword(password);
         }
 
 
