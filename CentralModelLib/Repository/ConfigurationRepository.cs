@@ -1751,13 +1751,13 @@ namespace CentralModelLib.Repository
 
         private SettingsType ParseType(string type)
         {
-            SettingsType typee;
-            if (!this.typeDeserDict.TryGetValue(type, out typee))
+            SettingsType settingsType;
+            if (!this.typeDeserDict.TryGetValue(type, out settingsType))
             {
                 // Unknown type names become UnknownType instead of throwing.
                 return SettingsType.UnknownType;
             }
-            return typee;
+            return settingsType;
         }
 
         /// <summary>

@@ -264,20 +264,20 @@ namespace CentralModelLib.Repository
                     switch (value)
                     {
                         case LN_HW_TYPE_VOIP:
-                            string s2 = parseSingleParam(unit.Attribute(MAC_ADDRESS), null);
-                            if (s2 != null)
+                            string macAddress = parseSingleParam(unit.Attribute(MAC_ADDRESS), null);
+                            if (macAddress != null)
                             {
                                 // For a VoIP line unit, its MAC address replaces the one from the
                                 // unit element, but only when the VoIP unit reports one.
-                                _deviceInfo.MacAddress = s2;
+                                _deviceInfo.MacAddress = macAddress;
                                 OnPropertyChanged("MacAddress");
                             }
                             break;
                         case LN_HW_TYPE_QUECTEL_EG25:
-                            string s = parseSingleParam(unit.Attribute(MODULE_FW_VERSION), null);
-                            if (s != null)
+                            string moduleAppFwVersion = parseSingleParam(unit.Attribute(MODULE_FW_VERSION), null);
+                            if (moduleAppFwVersion != null)
                             {
-                                _deviceInfo.ModuleAppFwVersion = s;
+                                _deviceInfo.ModuleAppFwVersion = moduleAppFwVersion;
                                 OnPropertyChanged("ModuleAppFwVersion");
                             }
                             break;

@@ -71,10 +71,10 @@ namespace CentralModelLib.Repository
 			bool changed = false;
 
 			//Count check
-			var ecms = External.GetNotifications().Where(x => (x.version <= unitVersion) && (x.code != 0));
+			var notifDefs = External.GetNotifications().Where(x => (x.version <= unitVersion) && (x.code != 0));
 			// Every missing definition is added, and additions do not set changed; then any entry
 			// beyond the definitions' count is one whose code is no longer defined.
-			foreach (External.NotifDef notif in ecms)
+			foreach (External.NotifDef notif in notifDefs)
 			{
 				var actNotif = NotificationsConfiguration.Notifications.FirstOrDefault(x =>
 					x.TypeEnumValue == notif.code);
@@ -89,12 +89,12 @@ namespace CentralModelLib.Repository
 						});
 				}
 			}
-			if (NotificationsConfiguration.Notifications.Count > ecms.Count())
+			if (NotificationsConfiguration.Notifications.Count > notifDefs.Count())
 			{
 				// Iterates backwards so RemoveAt does not shift entries not yet checked.
 				for (int i = NotificationsConfiguration.Notifications.Count - 1; i > -1; i--)
 				{
-					var actNotif = ecms.FirstOrDefault(x => x.code == NotificationsConfiguration.Notifications[i].TypeEnumValue);
+					var actNotif = notifDefs.FirstOrDefault(x => x.code == NotificationsConfiguration.Notifications[i].TypeEnumValue);
 					if (actNotif == null)
 					{
 						NotificationsConfiguration.Notifications.RemoveAt(i);
@@ -127,14 +127,14 @@ namespace CentralModelLib.Repository
 			NotificationsSettings retVal = new NotificationsSettings();
 			retVal.Notifications = new System.Collections.Generic.List<NotificationModel>();
 			Array enumVals = Enum.GetValues(typeof(NotificationType));
-			External.NotifDef[] ecms = External.GetNotifications();
+			External.NotifDef[] notifDefs = External.GetNotifications();
 			foreach (object enumNameItem in enumVals)
 			{
 				if (!enumNameItem.Equals(NotificationType.Invalid))
 				{
 					// Includes an enum value only when a definition with the same code exists
 					// whose version does not exceed the script version; Invalid is always skipped.
-					if (ecms.FirstOrDefault(x => (x.code == (int)enumNameItem) && !(x.version > scriptVersion)) != null)
+					if (notifDefs.FirstOrDefault(x => (x.code == (int)enumNameItem) && !(x.version > scriptVersion)) != null)
 					{
 						retVal.Notifications.Add(new NotificationModel()
 						{

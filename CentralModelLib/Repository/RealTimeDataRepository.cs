@@ -316,11 +316,11 @@ namespace CentralModelLib.Repository
             // The value packs two 16-bit line states into one unsigned number. For example, 65539
             // (0x00010003) gives 3 for the first line and 1 for the second. A negative or
             // non-numeric value throws, and the exception is caught in ParseMonitorFile.
-            uint extl2Hw = uint.Parse(valueState);
-            int extlHw = (int) (extl2Hw & 0xFFFF); //pierwsze dwa bajty zawieraja wartosc dla pierwszej linii
-            int extl2 = (int) (extl2Hw >> 16); //przesuwam o dw bajty i uzyskuje wart dla drugiej linii na dw najmlodszych bajtach
+            uint bothStates = uint.Parse(valueState);
+            int extlState = (int) (bothStates & 0xFFFF); //pierwsze dwa bajty zawieraja wartosc dla pierwszej linii
+            int extl2State = (int) (bothStates >> 16); //przesuwam o dw bajty i uzyskuje wart dla drugiej linii na dw najmlodszych bajtach
 
-            return (extlHw, extl2);
+            return (extlState, extl2State);
         }
 
         private void ParseMonitorFile(string fileName)
@@ -362,20 +362,20 @@ namespace CentralModelLib.Repository
                                 // number, so "IO_MODULE3_STATE" gives 3. The property looked up by
                                 // name must exist on RealTimeData. Otherwise GetProperty returns
                                 // null, SetValue throws, and the rest of the file is skipped.
-                                int num = int.Parse(new string(new char[] {key[IO_MODULE.Length]}));
+                                int moduleNr = int.Parse(new string(new char[] {key[IO_MODULE.Length]}));
                                 if (key.Contains("STATE"))
                                 {
-                                    Data.GetType().GetProperty("IOModule" + num + "State")
+                                    Data.GetType().GetProperty("IOModule" + moduleNr + "State")
                                         .SetValue(Data, int.Parse(value) == 1);
                                 }
                                 else if (key.Contains("INPUTS"))
                                 {
-                                    Data.GetType().GetProperty("IOModule" + num + "In")
+                                    Data.GetType().GetProperty("IOModule" + moduleNr + "In")
                                         .SetValue(Data, int.Parse(value));
                                 }
                                 else if (key.Contains("OUTPUTS"))
                                 {
-                                    Data.GetType().GetProperty("IOModule" + num + "Out")
+                                    Data.GetType().GetProperty("IOModule" + moduleNr + "Out")
                                         .SetValue(Data, int.Parse(value));
                                 }
                             }
@@ -383,10 +383,10 @@ namespace CentralModelLib.Repository
                             {
                                 // Same single-digit rule as the I/O modules. A missing
                                 // "CameraNState" property ends the parse of the remaining lines.
-                                int num = int.Parse(new string(new char[] { key[CAMERA.Length] }));
+                                int cameraNr = int.Parse(new string(new char[] { key[CAMERA.Length] }));
                                 if (key.Contains("STATE"))
                                 {
-                                    Data.GetType().GetProperty("Camera" + num + "State")
+                                    Data.GetType().GetProperty("Camera" + cameraNr + "State")
                                         .SetValue(Data, int.Parse(value) == 1);
                                 }
                             }
