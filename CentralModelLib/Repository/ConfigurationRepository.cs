@@ -267,7 +267,7 @@ namespace CentralModelLib.Repository
             // The stream is rewound so the CRC covers the whole schema. It is rewound again
             // afterwards because computing the CRC reads it to the end.
             schemaStr.Seek(0, System.IO.SeekOrigin.Begin);
-            uint crc = (uint)CRC32.Compute(schemaStr);
+            uint crc = CRC32.Compute(schemaStr);
 
             schemaStr.Seek(0, System.IO.SeekOrigin.Begin);
             this.db.SetSchema(schemaStr, crc);
@@ -987,7 +987,7 @@ namespace CentralModelLib.Repository
         {
             // Without a CRC, the overload that takes an out parameter fills tmpCrc from the schema
             // it finds.
-            uint tmpCrc = (uint)(crc != null ? (uint)crc : 0);
+            uint tmpCrc = crc != null ? (uint)crc : 0;
 
             XmlSchema schema = null;
             if (crc != null)

@@ -137,7 +137,7 @@ namespace CentralModelLib.Repository
             {
                 // Transactions[0] is the RecvFile added in LoadFromDevice. Its local path is the
                 // per-serial monitor file.
-                var localPath = ((FileTran)((RecvFile)seq.Transactions[0])).LocalPath;
+                var localPath = ((RecvFile)seq.Transactions[0]).LocalPath;
                 ParseMonitorFile(localPath);
                 try
                 {
