@@ -965,16 +965,16 @@ namespace CentralModelLib.Repository
 
             // A default configuration has 8 modules, each with 4 inputs and 4 outputs, all
             // numbered from 1.
-            for (int i = 0; i < 8; i++)
+            for (int i = 0; i < RealTimeDataRepository.IO_MODULES_COUNT; i++)
             {
                 Model.IOModuleModel unit = new Model.IOModuleModel() { Idx = i + 1 };
-                unit.Inputs = new Model.IOInputModel[4];
-                unit.Outputs = new Model.IOOutputModel[4];
-                for (int j = 0; j < 4; j++)
+                unit.Inputs = new Model.IOInputModel[RealTimeDataRepository.IO_PORTS_COUNT];
+                unit.Outputs = new Model.IOOutputModel[RealTimeDataRepository.IO_PORTS_COUNT];
+                for (int j = 0; j < RealTimeDataRepository.IO_PORTS_COUNT; j++)
                 {
                     unit.Inputs[j] = new Model.IOInputModel() { Idx = j + 1 };
                 }
-                for (int k = 0; k < 4; k++)
+                for (int k = 0; k < RealTimeDataRepository.IO_PORTS_COUNT; k++)
                 {
                     unit.Outputs[k] = new Model.IOOutputModel() { Idx = k + 1 };
                 }

@@ -81,7 +81,7 @@ namespace CentralModelLib.Repository
 
                     // Each line must hold exactly 20 fields; one blank or short line, including a
                     // trailing empty line, rejects the whole file.
-                    if (vals.Count != 20)
+                    if (vals.Count != LnBusLogRow.ValuesCount)
                         return false;
 
                     newRows.Add(new LnBusLogRow(vals.ToArray(), line));
