@@ -478,8 +478,7 @@ namespace CentralModelLib.Repository
             seq.BusyString = SharedStrings.Resources.ConfigurationRepositoryLoadingBusyString;
            
             tmpFileHelper = new FileInfo(Path.GetTempFileName());
-            // The constant has the value 30 and is used here only as a length.
-            File.WriteAllText(tmpFileHelper.FullName, pclibCS.External.Externals.ComputeHash(_deviceInfo.NewPassword).Substring(0, EXT_DATA_UNIT_TYPE_RS232));
+            File.WriteAllText(tmpFileHelper.FullName, pclibCS.External.Externals.ComputeHash(_deviceInfo.NewPassword).Substring(0, 30));
             seq.Add(new pclibCS.Protocol.Transactions.SendFile("/proc/setpwd", tmpFileHelper.FullName));
 
             seq.Start();
