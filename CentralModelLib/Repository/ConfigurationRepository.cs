@@ -267,7 +267,7 @@ namespace CentralModelLib.Repository
             // The stream is rewound so the CRC covers the whole schema. It is rewound again
             // afterwards because computing the CRC reads it to the end.
             schemaStr.Seek(0, System.IO.SeekOrigin.Begin);
-            uint crc = (uint)CRC32.Compute(schemaStr);
+            uint crc = CRC32.Compute(schemaStr);
 
             schemaStr.Seek(0, System.IO.SeekOrigin.Begin);
             this.db.SetSchema(schemaStr, crc);
@@ -965,16 +965,16 @@ namespace CentralModelLib.Repository
 
             // A default configuration has 8 modules, each with 4 inputs and 4 outputs, all
             // numbered from 1.
-            for (int i = 0; i < 8; i++)
+            for (int i = 0; i < RealTimeDataRepository.IO_MODULES_COUNT; i++)
             {
                 Model.IOModuleModel unit = new Model.IOModuleModel() { Idx = i + 1 };
-                unit.Inputs = new Model.IOInputModel[4];
-                unit.Outputs = new Model.IOOutputModel[4];
-                for (int j = 0; j < 4; j++)
+                unit.Inputs = new Model.IOInputModel[RealTimeDataRepository.IO_PORTS_COUNT];
+                unit.Outputs = new Model.IOOutputModel[RealTimeDataRepository.IO_PORTS_COUNT];
+                for (int j = 0; j < RealTimeDataRepository.IO_PORTS_COUNT; j++)
                 {
                     unit.Inputs[j] = new Model.IOInputModel() { Idx = j + 1 };
                 }
-                for (int k = 0; k < 4; k++)
+                for (int k = 0; k < RealTimeDataRepository.IO_PORTS_COUNT; k++)
                 {
                     unit.Outputs[k] = new Model.IOOutputModel() { Idx = k + 1 };
                 }
@@ -987,7 +987,7 @@ namespace CentralModelLib.Repository
         {
             // Without a CRC, the overload that takes an out parameter fills tmpCrc from the schema
             // it finds.
-            uint tmpCrc = (uint)(crc != null ? (uint)crc : 0);
+            uint tmpCrc = crc != null ? (uint)crc : 0;
 
             XmlSchema schema = null;
             if (crc != null)
@@ -1751,13 +1751,13 @@ namespace CentralModelLib.Repository
 
         private SettingsType ParseType(string type)
         {
-            SettingsType typee;
-            if (!this.typeDeserDict.TryGetValue(type, out typee))
+            SettingsType settingsType;
+            if (!this.typeDeserDict.TryGetValue(type, out settingsType))
             {
                 // Unknown type names become UnknownType instead of throwing.
                 return SettingsType.UnknownType;
             }
-            return typee;
+            return settingsType;
         }
 
         /// <summary>
