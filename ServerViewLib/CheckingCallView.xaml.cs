@@ -31,18 +31,18 @@ namespace ServerViewLib
         {
             // The parameter is the clicked cell; CanExecute only allows this when the cell and its
             // filtering control exist.
-            var column = e.Parameter as GridViewCell;
+            var cell = e.Parameter as GridViewCell;
             // The control is prepared for the column before its filter is cleared and the cell
             // value set as the only filter.
-            column.Column.FilteringControl.Prepare(column.Column);
-            (column.Column.FilteringControl as IFilterValue).ClearFilter();
-            (column.Column.FilteringControl as IFilterValue).SetFilter(column.Value);
+            cell.Column.FilteringControl.Prepare(cell.Column);
+            (cell.Column.FilteringControl as IFilterValue).ClearFilter();
+            (cell.Column.FilteringControl as IFilterValue).SetFilter(cell.Value);
         }
 
         private void SetFilter_CanExecute(object sender, CanExecuteRoutedEventArgs e)
         {
-            var column = e.Parameter as GridViewCell;
-            e.CanExecute = (column != null) && (column.Column.FilteringControl != null);
+            var cell = e.Parameter as GridViewCell;
+            e.CanExecute = (cell != null) && (cell.Column.FilteringControl != null);
         }
 
         private void CommandBinding_CanExecute_Export(object sender, CanExecuteRoutedEventArgs e)

@@ -73,9 +73,9 @@ namespace ServerViewLib
 
             FilterWindow window = new FilterWindow(vm.Filter);
             window.Owner = Application.Current.MainWindow;
-            bool? b = window.ShowDialog();
+            bool? dialogResult = window.ShowDialog();
             // Cancelling the dialog leaves the filter, the lift list and the map unchanged.
-            if (b.Value)
+            if (dialogResult.Value)
             {
                 // The lifts are only reloaded when the edited filter differs from the current one.
                 // The flag and the map layer are refreshed on every OK.
@@ -198,12 +198,12 @@ namespace ServerViewLib
             {
                 oldItems.CollectionChanged -= ((ListBoxSelectedItemsBehavior)target).ContextSelectedItemsCollectionChanged;
             }
-            var eventArgs = args.NewValue as INotifyCollectionChanged;
-            if (eventArgs != null)
+            var newItems = args.NewValue as INotifyCollectionChanged;
+            if (newItems != null)
             {
                 // The replaced collection is unhooked above and the new one hooked here. The list
                 // box side is hooked in OnAttached.
-                eventArgs.CollectionChanged += ((ListBoxSelectedItemsBehavior)target).ContextSelectedItemsCollectionChanged;
+                newItems.CollectionChanged += ((ListBoxSelectedItemsBehavior)target).ContextSelectedItemsCollectionChanged;
             }
         }
 
@@ -291,10 +291,10 @@ namespace ServerViewLib
             {
                 oldItems.CollectionChanged -= ((RadListBoxSelectedItemsBehavior)target).ContextSelectedItemsCollectionChanged;
             }
-            var eventArgs = args.NewValue as INotifyCollectionChanged;
-            if (eventArgs != null)
+            var newItems = args.NewValue as INotifyCollectionChanged;
+            if (newItems != null)
             {
-                eventArgs.CollectionChanged += ((RadListBoxSelectedItemsBehavior)target).ContextSelectedItemsCollectionChanged;
+                newItems.CollectionChanged += ((RadListBoxSelectedItemsBehavior)target).ContextSelectedItemsCollectionChanged;
             }
         }
 

@@ -149,12 +149,12 @@ namespace ServerViewLib
 
         private void lbLifts_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            ListBox lor = (ListBox)sender;
+            ListBox listBox = (ListBox)sender;
             LiftsViewModel vm = (LiftsViewModel)this.DataContext;
-            ldvm.Lift = lor.SelectedItem as Lift;
+            ldvm.Lift = listBox.SelectedItem as Lift;
             // The detail shows the selected lift; past that, a change that leaves one item or none
             // selected is not handled here.
-            if (lor.SelectedItems.Count > 1)
+            if (listBox.SelectedItems.Count > 1)
             {
                 // With a modifier held, or any change other than one bare addition, the view
                 // switches to the multi-lift state.
