@@ -89,7 +89,7 @@ namespace ServerViewLib
 
             if (this.vLiftGroupDetail != null)
             {
-                ((IDisposable)this.vLiftGroupDetail).Dispose();
+                this.vLiftGroupDetail.Dispose();
             }
         }
 

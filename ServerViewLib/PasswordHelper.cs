@@ -93,7 +93,7 @@ namespace ServerViewLib
 
             // Skipped when the change came from the box itself; only outside changes are pushed
             // into the box, and every change is remembered.
-            if (!(bool)GetIsUpdating(passwordBox))
+            if (!GetIsUpdating(passwordBox))
             {
                 passwordBox.Password = (string)e.NewValue;
             }
