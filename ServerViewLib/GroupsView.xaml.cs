@@ -162,8 +162,7 @@ namespace ServerViewLib
             {
                 // When exactly two items are selected, setting SelectedItem narrows the selection
                 // back to the view model's item.
-                var t = this.gvm.SelectedItem;
-                this.lbGroups.SelectedItem = t;
+                this.lbGroups.SelectedItem = this.gvm.SelectedItem;
             }
             else
             {

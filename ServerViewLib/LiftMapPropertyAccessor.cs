@@ -13,9 +13,7 @@ namespace ServerViewLib
     {
         public double GetDouble(object item, DataMember dataMember)
         {
-            double value = double.NaN;
-
-            return value;
+            return double.NaN;
         }
 
         public HotSpot GetHotspot(object item)

@@ -323,8 +323,7 @@ namespace ServerViewLib
             // model's item.
             if (vm.SelectedItem != null && lbLifts.SelectedItems.Count == 2)
             {
-                IHierarchicalItem hi = vm.SelectedItem;
-                lbLifts.SelectedItem = hi;
+                lbLifts.SelectedItem = vm.SelectedItem;
             }
 
             //ovo zadnje je za poistovjecivanje selekcije u oba

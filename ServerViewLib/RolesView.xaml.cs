@@ -82,8 +82,7 @@ namespace ServerViewLib
 			// selected again before the selection is cleared.
 			if (vm.SelectedItem != null && this.lbRoles.SelectedItems.Count == 2)
 			{
-				var selectedItem = vm.SelectedItem;
-				lbRoles.SelectedItem = selectedItem;
+				lbRoles.SelectedItem = vm.SelectedItem;
 			}
 			lbRoles.SelectedItems.Clear();
 		}

@@ -201,8 +201,7 @@ namespace ServerViewLib
 			// selected again before the selection is cleared.
 			if (vm.SelectedItem != null && this.rtvGroupsAndUsers.SelectedItems.Count == 2)
 			{
-				var selectedItem = vm.SelectedItem;
-				rtvGroupsAndUsers.SelectedItem = selectedItem;
+				rtvGroupsAndUsers.SelectedItem = vm.SelectedItem;
 			}
 			rtvGroupsAndUsers.SelectedItems.Clear();
 		}
